@@ -1,0 +1,7 @@
+namespace VelriNex
+{
+	public static class Global
+	{
+		public static bool isBackInterstitial = false;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EffectImpact : MonoBehaviour {
+
+  private void AnimEnd()
+  {
+    Destroy(this.gameObject);
+  }
+}

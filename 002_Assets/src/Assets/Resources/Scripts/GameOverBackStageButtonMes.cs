@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameOverBackStageButtonMes : MonoBehaviour {
+    private Text uitext;
+    void Start () {
+        uitext = GetComponent<Text>();
+    }
+    
+    void Update () {
+        long floor = VelriNex.App.floor;
+        if(floor%10 == 1){
+            uitext.text = string.Format(VelriNex.App.GetLang("back_floor_mes"),floor).Replace("%newline%",System.Environment.NewLine);
+        }else{
+            if(floor < 2) {floor = 2;}
+            uitext.text = string.Format(VelriNex.App.GetLang("back_floor_mes"),floor-1).Replace("%newline%",System.Environment.NewLine);
+        }
+    }
+}

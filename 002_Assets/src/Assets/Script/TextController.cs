@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PopupAnim : MonoBehaviour
+{
+    Animator animator;
+
+    // Use this for initialization
+    void Start()
+    {
+        animator = GetComponent<Animator>();
+    }
+
+    public void NotBuyAnim()
+    {
+        animator.Play("NotBuy");
+    }
+}
