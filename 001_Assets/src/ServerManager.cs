@@ -579,7 +579,7 @@ public partial class ServerManager : MonoBehaviour
             if (File.Exists(Application.persistentDataPath + "/zip/" + name))
             {
                 status = 0;
-                Zipper.UnZip(folder + ".zip", 0);
+                Zipper.UnZip(Application.persistentDataPath + "/zip/" + name, 0);
                 return true;
             }
         }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IRecieverMessage
+{
+	void OnRecieve( string callFuncName , GameObject sender , string param );
+}

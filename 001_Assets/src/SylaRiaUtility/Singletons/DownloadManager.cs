@@ -1,0 +1,4 @@
+public class DownloadManager
+{
+    public static DownloadManager instance = new DownloadManager();
+}

@@ -1,0 +1,23 @@
+// Stand-in for the SDKs' callback dispatch: a callback reaches only listeners whose object still exists.
+using System;
+using System.Collections.Generic;
+
+internal static class Listeners
+{
+    public static IEnumerable<T> Alive<T>(T handlers) where T : Delegate
+    {
+        if (handlers == null)
+        {
+            yield break;
+        }
+        foreach (Delegate d in handlers.GetInvocationList())
+        {
+            UnityEngine.Object owner = d.Target as UnityEngine.Object;
+            if (d.Target is UnityEngine.Object && owner == null)
+            {
+                continue;
+            }
+            yield return (T)d;
+        }
+    }
+}

@@ -1,0 +1,132 @@
+// Stand-in for the Unity engine: Application, Screen, the platform enums and the inspector attributes.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        const string BlankPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR4nGNgAAIAAAUAAXpeqz8AAAAASUVORK5CYII=";
+
+        public static string persistentDataPath
+        {
+            get { return Host.PersistentDataPath; }
+        }
+
+        public static string streamingAssetsPath
+        {
+            get
+            {
+                foreach (string root in Host.AssetRoots)
+                {
+                    if (Directory.Exists(Path.Combine(root, "StreamingAssets")))
+                    {
+                        return Path.Combine(root, "StreamingAssets");
+                    }
+                }
+                return Host.AssetRoots.Count > 0 ? Path.Combine(Host.AssetRoots[0], "StreamingAssets") : "StreamingAssets";
+            }
+        }
+
+        public static RuntimePlatform platform
+        {
+            get { return RuntimePlatform.Android; }
+        }
+
+        public static NetworkReachability internetReachability
+        {
+            get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
+
+        public static SystemLanguage systemLanguage
+        {
+            get { return Host.Language; }
+        }
+
+        public static string loadedLevelName { get; internal set; }
+
+        public static void LoadLevel(string name)
+        {
+            Host.LoadScene(name);
+        }
+
+        public static void OpenURL(string url)
+        {
+            Debug.Log("OpenURL: " + url);
+            Host.OpenedUrls.Add(url);
+        }
+
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+            PlayerPrefs.Save();
+            Host.QuitRequested = true;
+        }
+
+        public static void CaptureScreenshot(string filename)
+        {
+            string path = Path.IsPathRooted(filename) ? filename : Path.Combine(persistentDataPath, filename);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, Convert.FromBase64String(BlankPng));
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width
+        {
+            get { return 640; }
+        }
+
+        public static int height
+        {
+            get { return 1136; }
+        }
+
+        public static bool fullScreen { get; set; }
+        public static int sleepTimeout { get; set; }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork,
+    }
+
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
+        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
+        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
+        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
+        ChineseTraditional, Unknown,
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class HeaderAttribute : Attribute
+    {
+        public readonly string header;
+
+        public HeaderAttribute(string header)
+        {
+            this.header = header;
+        }
+    }
+}
