@@ -52,11 +52,15 @@ namespace Example
         public static void BuildGame()
         {
             Root("InputManager").AddComponent<InputManager>();
-            Root("TutorialController").AddComponent<TutorialController>();
+            var tutorial = Root("TutorialController");
+            tutorial.AddComponent<TutorialController>();
+            tutorial.AddComponent<NaviController>();
+            tutorial.AddComponent<TutorialSPAttackEnd>();
             Root("StoryManager").AddComponent<StoryManager>();
             Root("SoundManager").AddComponent<SoundManager>();
             Root("BackGroundManager").AddComponent<BackGroundManager>();
             Root("CaptureScreenShotManager").AddComponent<CaptureScreenShotManager>();
+            Root("CheckPointCaller").AddComponent<CheckPointCaller>();
             BuildHome();
             BuildStory();
             Activate();
@@ -66,12 +70,15 @@ namespace Example
         static void BuildHome()
         {
             Transform home = Root("HomeScene").transform;
+            home.gameObject.AddComponent<BattleController>();
 
             var bg = Child("StageBG", home, 320f, -568f, 5f);
             bg.AddComponent<SpriteRenderer>();
             bg.AddComponent<StageBGChanger>();
-            var boss = Child("BOSS", home, 320f, -440f, 1f).AddComponent<SpriteRenderer>();
-            boss.sprite = Sprite.Create(new Texture2D(256, 256), new Rect(0f, 0f, 256f, 256f), new Vector2(0.5f, 0.5f));
+            // the boss: 460 px wide, pivot at its left edge, centred on screen, so that InputManager's damage numbers
+            // (position - bounds centre + (460, 90)) show just above its centre
+            var boss = Child("BOSS", home, 90f, -440f, 1f).AddComponent<SpriteRenderer>();
+            boss.sprite = Sprite.Create(new Texture2D(460, 460), new Rect(0f, 0f, 460f, 460f), new Vector2(0f, 0.5f), 1f);
             Box("TouchProd", home, 320f, -500f, 640f, 500f).AddComponent<TouchProd>();
             var special = Child("SpecialAnimation", home, 320f, -500f, -1f);
             special.AddComponent<Animator>();
@@ -133,6 +140,7 @@ namespace Example
             var icon = Box(name, parent, x, y, size, size);
             icon.AddComponent<Image>();
             icon.AddComponent<Button>();
+            icon.AddComponent<CharaIconTouch>();
             return icon;
         }
 

@@ -22,6 +22,9 @@ namespace GameServer
 
         public string Root { get; private set; }
 
+        // Seconds added to the server's clock, as if the device were used that much later.
+        public long ClockOffset;
+
         public void Start(string dataDir)
         {
             this.dataDir = Path.GetFullPath(dataDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
@@ -145,7 +148,7 @@ namespace GameServer
 
         string Answer(string path, Dictionary<string, string> form, ref string type)
         {
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockOffset;
             switch (path.TrimEnd('/'))
             {
                 case "/ams/time":
@@ -153,7 +156,7 @@ namespace GameServer
                 case "/ext/analytics/game_app/tracking_analytics_end2.php":
                     return now.ToString(CultureInfo.InvariantCulture);
                 case "/ams/timeformat":
-                    return DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
+                    return DateTime.Now.AddSeconds(ClockOffset).ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture);
                 case "/ext/analytics/game_app/tracking_analytics_start2.php":
                     lock (blacklist)
                     {

@@ -17,14 +17,15 @@ namespace UnityEngine
         {
             get
             {
+                // as on Android: a jar URL into the package, the asset tree standing for the .apk
                 foreach (string root in Host.AssetRoots)
                 {
                     if (Directory.Exists(Path.Combine(root, "StreamingAssets")))
                     {
-                        return Path.Combine(root, "StreamingAssets");
+                        return "jar:file://" + root + "!/StreamingAssets";
                     }
                 }
-                return Host.AssetRoots.Count > 0 ? Path.Combine(Host.AssetRoots[0], "StreamingAssets") : "StreamingAssets";
+                return "jar:file://" + (Host.AssetRoots.Count > 0 ? Host.AssetRoots[0] : ".") + "!/StreamingAssets";
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: WWW and WWWForm, real file:// reads and loopback HTTP GET/POST on a worker thread.
+// Stand-in for the Unity engine: WWW and WWWForm, real file:// and jar:file:// (streaming assets) reads and loopback HTTP GET/POST on a worker thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -119,7 +119,19 @@ namespace UnityEngine
         {
             try
             {
-                if (target.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                int jar = target.IndexOf("jar:file://", StringComparison.OrdinalIgnoreCase);
+                if (jar >= 0 && target.IndexOf("!/", jar, StringComparison.Ordinal) > 0)
+                {
+                    string inner = target.Substring(jar + 11);
+                    int bang = inner.IndexOf("!/", StringComparison.Ordinal);
+                    string path = Path.Combine(inner.Substring(0, bang), inner.Substring(bang + 2));
+                    if (!File.Exists(path))
+                    {
+                        throw new IOException("Couldn't open file " + target);
+                    }
+                    result = File.ReadAllBytes(path);
+                }
+                else if (target.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                 {
                     string path = target.Substring(7);
                     while (path.StartsWith("//", StringComparison.Ordinal))

@@ -31,12 +31,16 @@ namespace VelriNex
 			return obj;
 		}
 
-		//ポップアップは重ねて開ける。最後に開いたものがApp.nowPopupObj
+		//ポップアップは1枚だけ。前のポップアップは閉じる
 		public static GameObject CreatePopup( string prefabPath , string name , Transform parent = null , bool worldPositionStays = true )
 		{
 			GameObject obj = Create( prefabPath , name , parent , worldPositionStays );
 			if( obj != null )
 			{
+				if( App.nowPopupObj != null )
+				{
+					Object.Destroy( App.nowPopupObj );
+				}
 				App.nowPopupObj = obj;
 			}
 			return obj;

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+//チュートリアル/ナビのポップアップ(bg_popup)はタップで閉じる
+public class TutorialPopupTouch : MonoBehaviour
+{
+	void OnTouch()
+	{
+		Destroy( this.transform.parent.gameObject );
+	}
+}
