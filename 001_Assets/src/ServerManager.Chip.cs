@@ -57,7 +57,7 @@ public partial class ServerManager
             App.charaName = new string[App.chara.Length];
             for (int i = 0; i < App.chara.Length; i++)
             {
-                App.charaName[i] = App.chara[i].Length > 1 ? App.chara[i][1] : string.Empty;
+                App.charaName[i] = App.chara[i][1];
             }
         }
         App.touchPower = Calc.GetTapDamage(App.charaNum[0]);

@@ -12,8 +12,8 @@ namespace GameServer
 {
     public class LocalServer : IDisposable
     {
-        public const string TimeServerHost = "https://time-server.example/";
-        public const string AnalyticsHost = "https://analytics.example/";
+        const string TimeServerHost = "https://time-server.example/";
+        const string AnalyticsHost = "https://analytics.example/";
 
         HttpListener listener;
         string dataDir;

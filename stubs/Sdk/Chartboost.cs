@@ -23,8 +23,7 @@ namespace ChartboostSDK
 
     public class Chartboost : MonoBehaviour
     {
-        /// <summary>The reward the Chartboost dashboard grants for a completed rewarded video.</summary>
-        public static int rewardAmount = 10;
+        const int RewardAmount = 10;
 
         public static event Action<bool> didInitialize;
         public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
@@ -115,7 +114,7 @@ namespace ChartboostSDK
                     {
                         foreach (Action<CBLocation, int> h in Listeners.Alive(didCompleteRewardedVideo))
                         {
-                            h(location, rewardAmount);
+                            h(location, RewardAmount);
                         }
                     }
                     Fire(video ? didDismissRewardedVideo : didDismissInterstitial, location);

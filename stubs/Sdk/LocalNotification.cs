@@ -11,11 +11,6 @@ public static class LocalNotification
         public long Timeout;
         public string Title;
         public string Message;
-        public Color32 BgColor;
-        public bool Sound;
-        public bool Vibrate;
-        public bool Lights;
-        public string BigIcon;
     }
 
     /// <summary>Every notification scheduled, in order (a cancel does not remove it).</summary>
@@ -24,9 +19,9 @@ public static class LocalNotification
     /// <summary>Every id cancelled, in order.</summary>
     public static readonly List<int> Cancelled = new List<int>();
 
-    public static void SendRepeatingNotification(int id, long delay, long timeout, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
+    public static void SendRepeatingNotification(int id, long delay, long timeout, string title, string message, Color32 bgColor, bool sound, bool vibrate, bool lights, string bigIcon)
     {
-        Scheduled.Add(new Notification { Id = id, Delay = delay, Timeout = timeout, Title = title, Message = message, BgColor = bgColor, Sound = sound, Vibrate = vibrate, Lights = lights, BigIcon = bigIcon });
+        Scheduled.Add(new Notification { Id = id, Delay = delay, Timeout = timeout, Title = title, Message = message });
         Debug.Log(string.Format("[LocalNotification] #{0} in {1}s every {2}s: {3} / {4}", id, delay, timeout, title, message));
     }
 

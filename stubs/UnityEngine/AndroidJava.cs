@@ -48,11 +48,6 @@ namespace UnityEngine
         public FieldType GetStatic<FieldType>(string fieldName)
         {
             Calls.Add(className + "." + fieldName);
-            if (typeof(FieldType) == typeof(string) && className == IntentClass && (fieldName.StartsWith("ACTION_") || fieldName.StartsWith("EXTRA_")))
-            {
-                int cut = fieldName.IndexOf('_');
-                return (FieldType)(object)("android.intent." + fieldName.Substring(0, cut).ToLowerInvariant() + "." + fieldName.Substring(cut + 1));
-            }
             return (FieldType)Default(typeof(FieldType), className + "." + fieldName, fieldName);
         }
 

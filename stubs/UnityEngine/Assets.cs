@@ -1,53 +1,24 @@
-// Stand-in for the Unity engine: the asset types TextAsset, Texture/Texture2D, Sprite and AudioClip (plain data holders).
-using System.Text;
-
+// Stand-in for the Unity engine: the asset types TextAsset, Texture2D, Sprite and AudioClip (plain data holders).
 namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset()
-        {
-            bytes = new byte[0];
-        }
-
-        internal TextAsset(string name, byte[] data)
-        {
-            this.name = name;
-            bytes = data;
-        }
-
-        public byte[] bytes { get; private set; }
-
-        public string text
-        {
-            get { return Encoding.UTF8.GetString(bytes); }
-        }
-
-        public override string ToString()
-        {
-            return text;
-        }
+        public string text { get; internal set; } = string.Empty;
     }
 
-    public class Texture : Object
+    public class Texture2D : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        byte[] data;
-
         public Texture2D(int width, int height)
         {
             this.width = width;
             this.height = height;
         }
 
+        public int width { get; private set; }
+        public int height { get; private set; }
+
         public bool LoadImage(byte[] data)
         {
-            this.data = data;
             int w, h;
             bool ok = Measure(data, out w, out h);
             width = ok ? w : 8;
@@ -85,29 +56,22 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        Rect rect;
+        Vector2 pivot;
+        float pixelsPerUnit;
 
         public Bounds bounds
         {
-            get
-            {
-                var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f);
-                var center = new Vector3((0.5f - pivot.x) * size.x, (0.5f - pivot.y) * size.y, 0f);
-                return new Bounds(center, size);
-            }
+            get { return new Bounds(new Vector3((0.5f - pivot.x) * rect.width / pixelsPerUnit, (0.5f - pivot.y) * rect.height / pixelsPerUnit, 0f)); }
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            return new Sprite { rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture.name };
         }
     }
 
     public class AudioClip : Object
     {
-        public float length { get; internal set; }
     }
 }

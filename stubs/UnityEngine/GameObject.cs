@@ -51,7 +51,7 @@ namespace UnityEngine
             get { return active; }
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return active && (ReferenceEquals(tr.parent, null) || tr.parent.gameObject.activeInHierarchy); }
         }
@@ -83,7 +83,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.go = this;
@@ -155,12 +155,11 @@ namespace UnityEngine
             {
                 return null;
             }
-            bool fromRoot = name.StartsWith("/", StringComparison.Ordinal);
-            string[] parts = name.Trim('/').Split('/');
-            return all.Find(g => g.Live && g.Matches(parts, fromRoot));
+            string[] parts = name.Split('/');
+            return all.Find(g => g.Live && g.Matches(parts));
         }
 
-        bool Matches(string[] parts, bool fromRoot)
+        bool Matches(string[] parts)
         {
             Transform t = tr;
             for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
@@ -170,7 +169,7 @@ namespace UnityEngine
                     return false;
                 }
             }
-            return !fromRoot || ReferenceEquals(t, null);
+            return true;
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -187,7 +186,7 @@ namespace UnityEngine
         {
             var g = new GameObject(name) { tag = tag, active = active };
             g.tr.localPosition = tr.localPosition;
-            g.tr.localRotation = tr.localRotation;
+            g.tr.rotation = tr.rotation;
             g.tr.localScale = tr.localScale;
             g.tr.Attach(parent);
             tree.Add(g);

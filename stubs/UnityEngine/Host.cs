@@ -104,11 +104,6 @@ namespace UnityEngine
         public static Vector3 ScreenPointOf(GameObject o)
         {
             Vector3 world = o.transform.position;
-            var box = o.GetComponent<BoxCollider2D>();
-            if (box != null)
-            {
-                world = world + (Vector3)box.offset;
-            }
             Camera cam = Camera.main;
             Vector3 screen = cam != null ? cam.WorldToScreenPoint(world) : new Vector3(world.x + Screen.width / 2f, world.y + Screen.height / 2f);
             return new Vector3(screen.x, screen.y, 0f);

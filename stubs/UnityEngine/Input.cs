@@ -13,11 +13,6 @@ namespace UnityEngine
             get { return Host.FrameTime * timeScale; }
         }
 
-        public static float time
-        {
-            get { return (float)scaledTime; }
-        }
-
         public static float realtimeSinceStartup
         {
             get { return (float)unscaledTime; }

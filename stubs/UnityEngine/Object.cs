@@ -73,25 +73,13 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Instantiate((Object)original);
-        }
-
         public static Object Instantiate(Object original)
         {
             if (IsNull(original))
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
-            var component = original as Component;
-            GameObject source = original as GameObject ?? (component != null ? component.gameObject : null);
-            if (source == null)
-            {
-                Object copy = original.Copy();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            var source = (GameObject)original;
             var tree = new List<GameObject>();
             GameObject clone = source.CloneTree(null, tree);
             clone.name = source.name + "(Clone)";
@@ -103,7 +91,7 @@ namespace UnityEngine
                     Engine.Enable(g);
                 }
             }
-            return component == null ? (Object)clone : clone.components[source.components.IndexOf(component)];
+            return clone;
         }
 
         internal Object Copy()

@@ -18,7 +18,7 @@ namespace UnityEngine
             return new Vector3(at.x + position.x - Screen.width / 2f, at.y + position.y - Screen.height / 2f, at.z + position.z);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
+        internal Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 at = transform.position;
             return new Vector3(position.x - at.x + Screen.width / 2f, position.y - at.y + Screen.height / 2f, position.z - at.z);
@@ -26,37 +26,31 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            return new Ray(ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0f)), Vector3.forward);
+            return new Ray(ScreenToWorldPoint(new Vector3(pos.x, pos.y, 0f)), new Vector3(0f, 0f, 1f));
         }
     }
 
-    public class Collider2D : Behaviour
-    {
-        public Vector2 offset { get; set; }
-    }
-
-    public sealed class BoxCollider2D : Collider2D
+    public sealed class BoxCollider2D : Behaviour
     {
         public Vector2 size { get; set; } = new Vector2(100f, 100f);
 
         internal bool Holds(Vector2 p)
         {
             Vector3 at = transform.position;
-            return Mathf.Abs(p.x - at.x - offset.x) <= size.x / 2f && Mathf.Abs(p.y - at.y - offset.y) <= size.y / 2f;
+            return Mathf.Abs(p.x - at.x) <= size.x / 2f && Mathf.Abs(p.y - at.y) <= size.y / 2f;
         }
     }
 
     public struct RaycastHit2D
     {
-        readonly Collider2D hitCollider;
+        readonly BoxCollider2D hitCollider;
 
-        internal RaycastHit2D(Collider2D collider, Vector2 point)
+        internal RaycastHit2D(BoxCollider2D collider)
         {
             hitCollider = collider;
-            this.point = point;
         }
 
-        public Collider2D collider
+        public BoxCollider2D collider
         {
             get { return hitCollider; }
         }
@@ -65,8 +59,6 @@ namespace UnityEngine
         {
             get { return hitCollider != null ? hitCollider.transform : null; }
         }
-
-        public Vector2 point { get; private set; }
 
         public static implicit operator bool(RaycastHit2D hit)
         {
@@ -84,7 +76,7 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
         {
             return GameObject.all.Where(g => g.Live).SelectMany(g => g.GetComponents<BoxCollider2D>()).Where(b => b.enabled && b.Holds(origin))
-                .OrderBy(b => b.transform.position.z).ThenByDescending(b => b.serial).Select(b => new RaycastHit2D(b, origin)).ToArray();
+                .OrderBy(b => b.transform.position.z).ThenByDescending(b => b.serial).Select(b => new RaycastHit2D(b)).ToArray();
         }
     }
 }

@@ -36,16 +36,12 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
 
-        public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
-        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
+        public static int GetInt(string key) { return Get(key, 0); }
+        public static string GetString(string key) { return Get(key, string.Empty); }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         static T Get<T>(string key, T defaultValue)
         {
@@ -67,11 +63,6 @@ namespace UnityEngine
                     {
                         w.Write('i');
                         w.Write((int)pair.Value);
-                    }
-                    else if (pair.Value is float)
-                    {
-                        w.Write('f');
-                        w.Write((float)pair.Value);
                     }
                     else
                     {
@@ -95,7 +86,7 @@ namespace UnityEngine
                 {
                     string key = r.ReadString();
                     char type = r.ReadChar();
-                    read[key] = type == 'i' ? r.ReadInt32() : type == 'f' ? (object)r.ReadSingle() : r.ReadString();
+                    read[key] = type == 'i' ? (object)r.ReadInt32() : r.ReadString();
                 }
             }
             return read;

@@ -1,48 +1,21 @@
-// Stand-in for the Unity engine: Renderer, SpriteRenderer, TextMesh, Animator and AudioSource (plain state holders).
+// Stand-in for the Unity engine: SpriteRenderer, TextMesh, Animator and AudioSource (plain state holders).
 namespace UnityEngine
 {
-    public class Renderer : Component
+    public class SpriteRenderer : Component
     {
-        public Renderer()
-        {
-            enabled = true;
-        }
-
-        public bool enabled { get; set; }
-        public int sortingOrder { get; set; }
-    }
-
-    public class SpriteRenderer : Renderer
-    {
-        public SpriteRenderer()
-        {
-            color = Color.white;
-        }
-
+        public bool enabled { get; set; } = true;
         public Sprite sprite { get; set; }
-        public Color color { get; set; }
+        public Color color { get; set; } = Color.white;
+        public int sortingOrder { get; set; }
     }
 
     public class TextMesh : Component
     {
-        public TextMesh()
-        {
-            text = string.Empty;
-            color = Color.white;
-        }
-
-        public string text { get; set; }
-        public Color color { get; set; }
+        public string text { get; set; } = string.Empty;
     }
 
     public class Animator : Behaviour
     {
-        public Animator()
-        {
-            speed = 1f;
-        }
-
-        public float speed { get; set; }
         public string currentStateName { get; private set; }
 
         public void Play(string stateName)
@@ -72,9 +45,7 @@ namespace UnityEngine
             {
                 if (playing && !loop)
                 {
-                    float length = clip == null ? 0f : clip.length;
-                    float elapsed = Time.realtimeSinceStartup - startedAt;
-                    playing = elapsed >= 0f && elapsed < (length > 0f ? length : 1f);
+                    playing = Time.realtimeSinceStartup - startedAt < 1f;
                 }
                 return playing;
             }

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        static readonly string[] Extensions = { ".prefab", ".png", ".jpg", ".jpeg", ".mp3", ".wav", ".ogg", ".txt", ".bytes", ".json", ".csv", ".xml" };
+        static readonly string[] Extensions = { ".prefab", ".png", ".jpg", ".mp3", ".wav", ".ogg", ".txt" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         static readonly Dictionary<string, Type> componentTypes = new Dictionary<string, Type>();
 
@@ -24,7 +24,7 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type type)
         {
             foreach (string root in Host.AssetRoots.Where(Directory.Exists))
             {
@@ -38,13 +38,9 @@ namespace UnityEngine
                             continue;
                         }
                         Object asset = Asset(file);
-                        if (systemTypeInstance.IsInstanceOfType(asset))
+                        if (type.IsInstanceOfType(asset))
                         {
                             return asset;
-                        }
-                        if (asset is Sprite && systemTypeInstance.IsAssignableFrom(typeof(Texture2D)))
-                        {
-                            return ((Sprite)asset).texture;
                         }
                     }
                 }
@@ -52,9 +48,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static AsyncOperation UnloadUnusedAssets()
+        public static void UnloadUnusedAssets()
         {
-            return new AsyncOperation();
         }
 
         static Object Asset(string file)
@@ -72,7 +67,6 @@ namespace UnityEngine
                     break;
                 case ".png":
                 case ".jpg":
-                case ".jpeg":
                     var texture = new Texture2D(0, 0) { name = name };
                     texture.LoadImage(File.ReadAllBytes(file));
                     asset = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
@@ -83,7 +77,7 @@ namespace UnityEngine
                     asset = new AudioClip { name = name };
                     break;
                 default:
-                    asset = new TextAsset(name, File.ReadAllBytes(file));
+                    asset = new TextAsset { name = name, text = File.ReadAllText(file) };
                     break;
             }
             loaded[file] = asset;
@@ -167,14 +161,6 @@ namespace UnityEngine
             {
                 return e.Types.Where(t => t != null);
             }
-        }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone
-        {
-            get { return true; }
         }
     }
 }

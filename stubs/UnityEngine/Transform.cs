@@ -1,24 +1,17 @@
 // Stand-in for the Unity engine: Transform (position = parent's position + localPosition; rotation and scale stored).
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public partial class Transform : Component, IEnumerable
+    public partial class Transform : Component
     {
         Transform par;
         internal readonly List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-
-        public Quaternion rotation
-        {
-            get { return localRotation; }
-            set { localRotation = value; }
-        }
+        public Quaternion rotation { get; set; } = Quaternion.identity;
 
         public Vector3 position
         {
@@ -32,24 +25,9 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public Transform root
+        internal Transform root
         {
             get { return ReferenceEquals(par, null) ? this : par.root; }
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
         }
 
         public void SetParent(Transform parent)

@@ -10,7 +10,7 @@ namespace UnityEngine.UI
     {
         Color graphicColor = Color.white;
 
-        public virtual Color color
+        public Color color
         {
             get { return graphicColor; }
             set { graphicColor = value; }
@@ -26,7 +26,7 @@ namespace UnityEngine.UI
             fontSize = 14;
         }
 
-        public virtual string text
+        public string text
         {
             get { return content; }
             set { content = value ?? string.Empty; }
@@ -66,7 +66,7 @@ namespace UnityEngine.UI
     {
         float current;
 
-        public virtual float value
+        public float value
         {
             get { return current; }
             set { current = System.Math.Max(0f, System.Math.Min(1f, value)); }

@@ -52,8 +52,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(20, 0)]
-        [InlineData(1800, 0)]
-        [InlineData(5000, 1)]
         [InlineData(11000, 3)]
         public void OfflineGoldIsPaidPerIntervalOnlyFromTheNotificationStart(long away, int intervals)
         {

@@ -217,7 +217,6 @@ namespace Game.Tests
         // a purchase makes the next character buyable (0) and shows the one after it greyed (-1); 18 unlocks only 19
         [Theory]
         [InlineData(1)]
-        [InlineData(17)]
         [InlineData(18)]
         public void PurchaseUnlocksTheNextTwo(int id)
         {

@@ -6,24 +6,14 @@ public class IndicatorManager
 {
     public static IndicatorManager instance = new IndicatorManager();
 
-    public HashSet<object> owners = new HashSet<object>();
+    HashSet<object> owners = new HashSet<object>();
 
-    public void Show(GameObject owner)
+    public void Show(object owner)
     {
         owners.Add(owner);
     }
 
-    public void Show(string owner)
-    {
-        owners.Add(owner);
-    }
-
-    public void Hide(GameObject owner)
-    {
-        owners.Remove(owner);
-    }
-
-    public void Hide(string owner)
+    public void Hide(object owner)
     {
         owners.Remove(owner);
     }

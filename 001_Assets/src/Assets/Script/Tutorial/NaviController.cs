@@ -9,7 +9,7 @@ public class NaviController : MonoBehaviour
 
 	void Update()
 	{
-		if( App.naviID <= 0 || App.naviID >= keys.Length ) return;
+		if( App.naviID <= 0 ) return;
 
 		TutorialController.instance.PopupChange( App.naviID , "navi_popup" );
 		PlayerPrefs.SetInt( "looked_tutorial_" + keys[ App.naviID ] + "_popup_complete" , 1 );

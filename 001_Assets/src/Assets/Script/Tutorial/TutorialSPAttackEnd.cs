@@ -10,8 +10,6 @@ public class TutorialSPAttackEnd : MonoBehaviour
 
 	void Update()
 	{
-		if( App.isTutorial == null ) return;
-
 		if( isAnim && !App.isEffectAnim && App.isTutorial[ 8 ] && !App.isTutorial[ 9 ] )
 		{
 			isEnd = true;

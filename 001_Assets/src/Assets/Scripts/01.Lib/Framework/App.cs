@@ -53,7 +53,7 @@ namespace VelriNex
 		public static double EnemyMAXHP;
 		public static double FriendMAXHP;
 		public static double enemyAttack;
-		public static int enemyID;
+		static int enemyID;
 		public static int backgroundID;
 		public static int spAttackID;
 		public static float spAttackMax;
@@ -185,13 +185,7 @@ namespace VelriNex
 		// テキスト中の置換コード
 		public static string Rep(string src)
 		{
-			if (src == null)
-			{
-				return string.Empty;
-			}
-			return src
-				.Replace("%newline%", System.Environment.NewLine)
-				.Replace("%floor%", string.Empty + floor);
+			return src.Replace("%newline%", System.Environment.NewLine);
 		}
 
 		// delta はマイナス値. 敵を倒したら true

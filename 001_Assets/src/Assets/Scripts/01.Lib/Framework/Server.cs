@@ -4,10 +4,8 @@ namespace VelriNex
 {
 	public static class Server
 	{
-		// 接続先 (環境変数 APP_ROOT があればそれ)
-		public static string APP_ROOT = string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("APP_ROOT"))
-			? "http://127.0.0.1:8080"
-			: System.Environment.GetEnvironmentVariable("APP_ROOT").TrimEnd('/');
+		// 接続先のサーバー (既定はローカル)
+		public static string APP_ROOT = "http://127.0.0.1:8080";
 
 		public static string APP_ROOT_DIRECTORY
 		{
@@ -47,7 +45,7 @@ namespace VelriNex
 		public static string GetBind(string key)
 		{
 			string value;
-			if (bind != null && key != null && bind.TryGetValue(key, out value))
+			if (bind != null && bind.TryGetValue(key, out value))
 			{
 				return value;
 			}

@@ -58,24 +58,22 @@ namespace VelriNex
 
 		public static void SetData<T>(string key, T value)
 		{
-			data[key] = System.Convert.ToString(value, CultureInfo.InvariantCulture);
+			object boxed = value;
+			data[key] = boxed is double ? ((double)boxed).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(value, CultureInfo.InvariantCulture);
 			isDirty = true;
 		}
 
 		// 無いキーは既定値
 		public static void GetData<T>(string key, out T value)
 		{
-			if (!TryGet(key, out value))
-			{
-				value = default(T);
-			}
+			TryGet(key, out value);
 		}
 
-		// 無いキーは今の値のまま
-		public static void GetData<T>(string key, ref T value, bool isKeep = true)
+		// 無いキーは今の値のまま (isRef は out 版と区別するための引数)
+		public static void GetData<T>(string key, ref T value, bool isRef = true)
 		{
 			T read;
-			if (TryGet(key, out read) || !isKeep)
+			if (TryGet(key, out read))
 			{
 				value = read;
 			}

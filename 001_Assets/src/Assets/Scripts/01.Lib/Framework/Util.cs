@@ -34,42 +34,31 @@ namespace VelriNex
 		//ポップアップは1枚だけ。前のポップアップは閉じる
 		public static GameObject CreatePopup( string prefabPath , string name , Transform parent = null , bool worldPositionStays = true )
 		{
-			GameObject obj = Create( prefabPath , name , parent , worldPositionStays );
-			if( obj != null )
-			{
-				if( App.nowPopupObj != null )
-				{
-					Object.Destroy( App.nowPopupObj );
-				}
-				App.nowPopupObj = obj;
-			}
-			return obj;
+			return Replace( ref App.nowPopupObj , Create( prefabPath , name , parent , worldPositionStays ) );
 		}
 
 		//ウィンドウは1枚だけ。前のウィンドウは閉じる
 		public static GameObject CreateWindow( string prefabPath , string name , Transform parent )
 		{
-			GameObject obj = CreateGameObject( prefabPath , name , parent );
-			if( obj == null )
+			return Replace( ref App.nowWindowObj , CreateGameObject( prefabPath , name , parent ) );
+		}
+
+		static GameObject Replace( ref GameObject now , GameObject obj )
+		{
+			if( obj != null )
 			{
-				return null;
+				if( now != null )
+				{
+					Object.Destroy( now );
+				}
+				now = obj;
 			}
-			if( App.nowWindowObj != null )
-			{
-				Object.Destroy( App.nowWindowObj );
-			}
-			App.nowWindowObj = obj;
 			return obj;
 		}
 
-		//persistentDataPath下の画像ファイルをSpriteにする(fromResourcesならResourcesから)
-		public static Sprite GetSprite( string path , Vector2 pivot , bool fromResources )
+		//persistentDataPath下の画像ファイルをSpriteにする
+		public static Sprite GetSprite( string path , Vector2 pivot , bool flag )
 		{
-			if( fromResources )
-			{
-				return Resources.Load< Sprite >( Path.ChangeExtension( path , null ) );
-			}
-
 			string file = Application.persistentDataPath + "/" + path;
 			if( !File.Exists( file ) )
 			{
