@@ -23,6 +23,7 @@ namespace Game.Tests
                 {
                     server = new LocalServer();
                     server.Start(Path.Combine(Program.FindRepo(), "ServerData"));
+                    AppDomain.CurrentDomain.DomainUnload += (sender, e) => server.Dispose();
                     foreach (var pair in server.UrlMap())
                     {
                         Host.UrlMap[pair.Key] = pair.Value;
