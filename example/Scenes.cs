@@ -120,7 +120,13 @@ namespace Example
             {
                 Box(buttons[i], footer.transform, -240f + 160f * i, 0f, 150f, 80f).AddComponent<SpriteRenderer>();
             }
-            footer.transform.Find("bt_home").gameObject.AddComponent<DispHomeButtonChange>();
+            // the home button's two sprites (blank placeholders of its size)
+            var homeRect = new Rect(0f, 0f, 150f, 80f);
+            footer.transform.Find("bt_home").gameObject.AddComponent<DispHomeButtonChange>().sprites = new[]
+            {
+                Sprite.Create(new Texture2D(150, 80), homeRect, new Vector2(0.5f, 0.5f)),
+                Sprite.Create(new Texture2D(150, 80), homeRect, new Vector2(0.5f, 0.5f)),
+            };
         }
 
         // StoryModeScene: camera at (4220,-6418), so the StoryController sits at its top left (3900,-5850)

@@ -1035,7 +1035,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
             }
         }
 
-        PlayerPrefs.SetInt(cnt_key, cnt);
+        if (!verifyOnly) PlayerPrefs.SetInt(cnt_key, cnt);
         PlayerPrefs.Save();
     }
 

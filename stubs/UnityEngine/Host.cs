@@ -135,6 +135,16 @@ namespace UnityEngine
             }
         }
 
+        // the device's memory warning, which its native side sends to the object named "MemoryManager"
+        public static void MemoryWarning(string message)
+        {
+            GameObject target = GameObject.Find("MemoryManager");
+            if (target != null)
+            {
+                target.SendMessage("DidReceiveMemoryWarning", message);
+            }
+        }
+
         public static void Later(Action a, int frames = 1)
         {
             Engine.timers.Add(new Engine.Timer { frame = Frame + Math.Max(1, frames), at = double.MinValue, run = a });

@@ -194,6 +194,24 @@ namespace Game.Tests
             Assert.Equal(2L, App.stopFloor);
             Assert.True(App.isNegativeFeedBack);
             Assert.Equal(App.stagedata[0][1], "" + App.enemyHP);
+
+            // FightBoss clears the damage numbers that are up; new taps still show theirs
+            Host.RunSeconds(1.5f);
+            App.enemyHP = 1e9;
+            for (int i = 0; i < 30; i++)
+            {
+                Play.Tap("HomeScene/TouchProd");
+            }
+            Host.Click(fight);
+            Assert.Empty(Numbers());
+            Host.RunSeconds(1.5f);
+            App.enemyHP = 1e9;
+            for (int i = 1; i <= 3; i++)
+            {
+                Play.Tap("HomeScene/TouchProd");
+                Host.RunFrames(1);
+                Assert.Equal(i, Numbers().Length);
+            }
         }
 
         [Fact]
@@ -206,6 +224,9 @@ namespace Game.Tests
 
             Assert.Equal("70/70", Get<Text>("HomeScene/EnemyHPText").text);
             Assert.Equal("Stage02", Get<SpriteRenderer>("HomeScene/StageBG").sprite.name);
+            Assert.NotNull(Get<SpriteRenderer>("HomeScene/Footer/bt_home").sprite);
+            Host.MemoryWarning("memory warning level 1");
+            Assert.Contains("memory warning level 1", Host.Log);
             Play.Tap("HomeScene/EffectGage");
             Host.RunSeconds(0.3f);
             Assert.Equal("60/70", Get<Text>("HomeScene/EnemyHPText").text);

@@ -278,30 +278,27 @@ namespace Game.Tests
             Assert.Equal(Bind(network + "_video_point"), Play.Chips());
         }
 
+        // each play of the popup's reward video counts toward rewardvideo_limit_cnt; past it the limit dialog, until
+        // the recovery interval has passed
         [Fact]
-        public void ConfirmLimitActionCountsRefusesAndRecovers()
+        public void RewardVideosStopAtTheLimitAndRecover()
         {
             Play.ToGame();
-            AdManager ad = AdManager.ins;
-            var answers = new List<bool>();
-            ad.ConfirmLimitAction("start", answers.Add);
-            ad.ConfirmLimitAction("rewardvideo", answers.Add, true);
-            for (int i = 0; i <= Bind("rewardvideo_limit_cnt"); i++)
-            {
-                ad.ConfirmLimitAction("rewardvideo", answers.Add);
-            }
-            Assert.Equal(Enumerable.Repeat(true, Bind("rewardvideo_limit_cnt") + 2).Concat(new[] { false }), answers);
-
+            int limit = Bind("rewardvideo_limit_cnt"), point = Bind("admob_video_point");
             Clear();
-            Play.Tap("NextStagePopup/AnimRoot/bt_adstir_nextstage");
+            for (int i = 1; i <= limit + 1; i++)
+            {
+                Play.Tap("NextStagePopup/AnimRoot/bt_adstir_nextstage");
+                Host.RunSeconds(3f);
+                Assert.Equal(Math.Min(i, limit) * point, Play.Chips());
+            }
+            Assert.Equal(limit, PlayerPrefs.GetInt("callcnt_rewardvideo"));
             Assert.NotNull(Dialog("limitRewardVideo_limit_mes_jp"));
 
-            answers.Clear();
-            ad.gameTime += Bind("rewardvideo_limit_recovery_interval") - 10;
-            ad.ConfirmLimitAction("rewardvideo", answers.Add);
-            ad.gameTime += 20;
-            ad.ConfirmLimitAction("rewardvideo", answers.Add);
-            Assert.Equal(new[] { false, true }, answers);
+            AdManager.ins.gameTime += Bind("rewardvideo_limit_recovery_interval") + 10;
+            Play.Tap("NextStagePopup/AnimRoot/bt_adstir_nextstage");
+            Host.RunSeconds(3f);
+            Assert.Equal((limit + 1) * point, Play.Chips());
         }
 
         [Theory]

@@ -189,6 +189,8 @@ namespace Game.Tests
 
             Play.Tap("Footer/bt_shop");
             Host.Click(Play.Find("ShopCanvas/bt_item_0"));
+            Host.RunFrames(1);
+            Assert.Equal(App.GetLang("boost_popup_cost_2"), Play.Find("ItemPopup/AnimRoot/bt_buy_2/cost").GetComponent<Text>().text);
             Play.Tap("ItemPopup/AnimRoot/bt_buy_2");
             Host.RunUntil(() => GameObject.Find("ItemPopup") == null, 100);
 

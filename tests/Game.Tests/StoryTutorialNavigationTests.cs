@@ -322,8 +322,8 @@ namespace Game.Tests
                 Tap("HomeScene/Footer/bt_home");
             }
 
-            AdManager.ins.interstitial_type = string.Empty;
             Host.RunSeconds(6f);
+            AdManager.ins.interstitial_type = string.Empty;
             for (int i = 1; i < limit; i++)
             {
                 Tap("HomeScene/Footer/bt_home");

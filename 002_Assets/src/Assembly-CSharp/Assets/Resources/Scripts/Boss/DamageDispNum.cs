@@ -41,4 +41,11 @@ public class DamageDispNum : MonoBehaviour {
     uitext.color = new Color( uitext.color.r, uitext.color.g, uitext.color.b , lifetimer / 2.0f );
 	}
   
+  void OnDestroy () {
+    if( lifetimer > 0 )
+    {
+      dispcnt--;
+    }
+  }
+  
 }
