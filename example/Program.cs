@@ -92,17 +92,7 @@ namespace Example
 
         public static string FindRepo()
         {
-            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppDomain.CurrentDomain.BaseDirectory })
-            {
-                for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                {
-                    if (Directory.Exists(Path.Combine(dir.FullName, "001_Assets")))
-                    {
-                        return dir.FullName;
-                    }
-                }
-            }
-            return null;
+            return Host.AssetRoots.Count > 0 ? Path.GetDirectoryName(Host.AssetRoots[0]) : null;
         }
 
         static int Frames()

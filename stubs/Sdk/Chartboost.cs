@@ -23,7 +23,7 @@ namespace ChartboostSDK
 
     public class Chartboost : MonoBehaviour
     {
-        const int RewardAmount = 10;
+        public static int RewardAmount = 10;
 
         public static event Action<bool> didInitialize;
         public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
@@ -73,7 +73,7 @@ namespace ChartboostSDK
         private void Awake()
         {
             DontDestroyOnLoad(gameObject);
-            Host.Later(() => Fire(didInitialize, true));
+            Host.Later(() => Listeners.Fire(didInitialize, true));
         }
 
         public static bool isInitialized() { return Sdk != null; }
@@ -91,7 +91,7 @@ namespace ChartboostSDK
 
         private void Cache(CBLocation location, bool video)
         {
-            Host.Later(() => Fire(video ? didCacheRewardedVideo : didCacheInterstitial, location));
+            Host.Later(() => Listeners.Fire(video ? didCacheRewardedVideo : didCacheInterstitial, location));
         }
 
         private void Display(CBLocation location, bool video)
@@ -105,9 +105,9 @@ namespace ChartboostSDK
                 }
                 if (video)
                 {
-                    Fire(willDisplayVideo, location);
+                    Listeners.Fire(willDisplayVideo, location);
                 }
-                Fire(video ? didDisplayRewardedVideo : didDisplayInterstitial, location);
+                Listeners.Fire(video ? didDisplayRewardedVideo : didDisplayInterstitial, location);
                 Host.Later(() =>
                 {
                     if (video)
@@ -117,22 +117,14 @@ namespace ChartboostSDK
                             h(location, RewardAmount);
                         }
                     }
-                    Fire(video ? didDismissRewardedVideo : didDismissInterstitial, location);
-                    Fire(video ? didCloseRewardedVideo : didCloseInterstitial, location);
+                    Listeners.Fire(video ? didDismissRewardedVideo : didDismissInterstitial, location);
+                    Listeners.Fire(video ? didCloseRewardedVideo : didCloseInterstitial, location);
                     if (autoCacheAds)
                     {
                         Cache(location, video);
                     }
                 }, 3);
             });
-        }
-
-        private static void Fire<T>(Action<T> handlers, T arg)
-        {
-            foreach (Action<T> h in Listeners.Alive(handlers))
-            {
-                h(arg);
-            }
         }
     }
 }

@@ -20,4 +20,12 @@ internal static class Listeners
             yield return (T)d;
         }
     }
+
+    public static void Fire<T>(Action<T> handlers, T arg)
+    {
+        foreach (Action<T> h in Alive(handlers))
+        {
+            h(arg);
+        }
+    }
 }

@@ -19,7 +19,7 @@ namespace NoahUnity
 
     public class Noah
     {
-        public enum ResultState { Success = 900, Failure, Unconnected, CommitOver, Mismatching, LackOfPoint, Ok, Close, Change }
+        public enum ResultState { Success, Failure, Unconnected, CommitOver, Mismatching, LackOfPoint, Ok, Close, Change }
         public enum ResultGlossomState { VideoIsRadey, VideoIsNotRadey, VideoStartPlay, VideoFinish, VideoRewardSuccess, VideoRewardNotSuccess }
         public enum BannerSize { SizeStandard, SizeStandardFillParentWidth }
         public enum BannerEffect { EffectUp, EffectDown }

@@ -50,10 +50,6 @@ namespace OnePF
 
     public static class OpenIAB
     {
-        private const int ErrorNotInitialized = -1008;
-        private const int ErrorUserCancelled = -1005;
-        private const int ErrorItemAlreadyOwned = 7;
-
         private static readonly List<Purchase> owned = new List<Purchase>();
         private static bool billingSupported;
         private static bool payNextPurchase;
@@ -109,15 +105,11 @@ namespace OnePF
             {
                 if (!billingSupported)
                 {
-                    OpenIABEventManager.PurchaseFailed(ErrorNotInitialized, "billing is not initialized");
-                }
-                else if (owned.Any(p => p.Sku == sku))
-                {
-                    OpenIABEventManager.PurchaseFailed(ErrorItemAlreadyOwned, "item already owned: " + sku);
+                    OpenIABEventManager.PurchaseFailed("billing is not initialized");
                 }
                 else if (!paid)
                 {
-                    OpenIABEventManager.PurchaseFailed(ErrorUserCancelled, "purchase not paid: " + sku);
+                    OpenIABEventManager.PurchaseFailed("purchase not paid: " + sku);
                 }
                 else
                 {
@@ -161,21 +153,16 @@ public class OpenIABEventManager : MonoBehaviour
         foreach (Action h in Listeners.Alive(billingSupportedEvent)) h();
     }
 
-    internal static void BillingNotSupported(string error) { Fire(billingNotSupportedEvent, error); }
-    internal static void QueryInventorySucceeded(OnePF.Inventory inventory) { Fire(queryInventorySucceededEvent, inventory); }
-    internal static void QueryInventoryFailed(string error) { Fire(queryInventoryFailedEvent, error); }
-    internal static void PurchaseSucceeded(OnePF.Purchase purchase) { Fire(purchaseSucceededEvent, purchase); }
+    internal static void BillingNotSupported(string error) { Listeners.Fire(billingNotSupportedEvent, error); }
+    internal static void QueryInventorySucceeded(OnePF.Inventory inventory) { Listeners.Fire(queryInventorySucceededEvent, inventory); }
+    internal static void QueryInventoryFailed(string error) { Listeners.Fire(queryInventoryFailedEvent, error); }
+    internal static void PurchaseSucceeded(OnePF.Purchase purchase) { Listeners.Fire(purchaseSucceededEvent, purchase); }
 
-    internal static void PurchaseFailed(int errorCode, string error)
+    internal static void PurchaseFailed(string error)
     {
-        foreach (Action<int, string> h in Listeners.Alive(purchaseFailedEvent)) h(errorCode, error);
+        foreach (Action<int, string> h in Listeners.Alive(purchaseFailedEvent)) h(0, error);
     }
 
-    internal static void ConsumePurchaseSucceeded(OnePF.Purchase purchase) { Fire(consumePurchaseSucceededEvent, purchase); }
-    internal static void ConsumePurchaseFailed(string error) { Fire(consumePurchaseFailedEvent, error); }
-
-    private static void Fire<T>(Action<T> handlers, T arg)
-    {
-        foreach (Action<T> h in Listeners.Alive(handlers)) h(arg);
-    }
+    internal static void ConsumePurchaseSucceeded(OnePF.Purchase purchase) { Listeners.Fire(consumePurchaseSucceededEvent, purchase); }
+    internal static void ConsumePurchaseFailed(string error) { Listeners.Fire(consumePurchaseFailedEvent, error); }
 }

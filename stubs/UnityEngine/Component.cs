@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace UnityEngine
 {
-    public partial class Component : Object
+    public class Component : Object
     {
         internal GameObject go;
 

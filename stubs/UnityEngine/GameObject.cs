@@ -11,7 +11,7 @@ namespace UnityEngine
         DontRequireReceiver,
     }
 
-    public sealed partial class GameObject : Object
+    public sealed class GameObject : Object
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public static partial class Host
+    public static class Host
     {
         public static string PersistentDataPath = NewFolder();
         public static SystemLanguage Language = SystemLanguage.Japanese;
@@ -85,14 +85,14 @@ namespace UnityEngine
             RunFrames((int)Math.Ceiling(s / FrameTime - 1e-3));
         }
 
-        public static void PressMouse(Vector3 screenPos)
+        static void PressMouse(Vector3 screenPos)
         {
             Input.mouse = screenPos;
             Input.held = true;
             Input.downFrame = Frame + 1;
         }
 
-        public static void ReleaseMouse()
+        static void ReleaseMouse()
         {
             if (Input.held)
             {
@@ -101,7 +101,7 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 ScreenPointOf(GameObject o)
+        static Vector3 ScreenPointOf(GameObject o)
         {
             Vector3 world = o.transform.position;
             Camera cam = Camera.main;

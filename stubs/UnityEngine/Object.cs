@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public partial class Object
+    public class Object
     {
         static long made;
         internal long serial = Interlocked.Increment(ref made);

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public partial class Transform : Component
+    public class Transform : Component
     {
         Transform par;
         internal readonly List<Transform> children = new List<Transform>();
@@ -37,13 +37,6 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            for (Transform t = parent; !ReferenceEquals(t, null); t = t.par)
-            {
-                if (ReferenceEquals(t, this))
-                {
-                    return;
-                }
-            }
             Vector3 world = position;
             bool was = go.Live;
             Attach(parent);

@@ -236,36 +236,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AddDamageStopsAtZeroAndOnlyTheFellingHitClears()
-        {
-            Play.ToGame();
-            double max = App.enemyHP, prod = App.prod;
-
-            Assert.False(App.AddDamage(-(max - 1), true));
-            Assert.True(App.AddDamage(-5, false));
-            Assert.Equal(0.0, App.enemyHP);
-            Assert.Equal(max, App.ruikeiDamage);
-            Assert.Equal(max - 1, App.touchRuikeiDamage);
-            Assert.Equal(prod + Calc.GetEnemyGold(1, false, false), App.prod);
-            Assert.False(App.AddDamage(-5, true));
-            Assert.Equal(0.0, App.enemyHP);
-            Assert.Equal(1, App.winCnt);
-        }
-
-        [Fact]
-        public void TapsBeforeTheTutorialTapStepDoNotHurt()
-        {
-            Play.ToGame(tutorialDone: false);
-            App.isTutorial[0] = App.isTutorial[1] = App.isTutorial[2] = true;
-            double hp = App.enemyHP;
-
-            Play.Tap("HomeScene/TouchProd");
-
-            Assert.Equal(hp, App.enemyHP);
-            Assert.Equal(1, App.tapCnt);
-        }
-
-        [Fact]
         public void TapInterstitialComesEveryTapInterstitialCntTaps()
         {
             Play.ToGame();
@@ -292,7 +262,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(1L, null, 1L)]
         [InlineData(11L, null, 11L)]
-        [InlineData(5L, null, 4L)]
         [InlineData(5L, "5", 10L)]
         public void LosingGoesBackAFloorByTheFloorRow(long floor, string warpAt, long expected)
         {

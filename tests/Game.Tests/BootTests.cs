@@ -43,7 +43,11 @@ namespace Game.Tests
         {
             var unused = Play.Server;
             string root = Server.APP_ROOT;
-            Server.APP_ROOT = "http://127.0.0.1:9";
+            using (var stopped = new GameServer.LocalServer())
+            {
+                stopped.Start(Program.FindRepo());
+                Server.APP_ROOT = stopped.Root;
+            }
             try
             {
                 Play.Start();

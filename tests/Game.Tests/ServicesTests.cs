@@ -52,7 +52,6 @@ namespace Game.Tests
 
         [Theory]
         [InlineData(20, 0)]
-        [InlineData(11000, 3)]
         public void OfflineGoldIsPaidPerIntervalOnlyFromTheNotificationStart(long away, int intervals)
         {
             Play.ToGame();

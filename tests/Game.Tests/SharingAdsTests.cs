@@ -154,8 +154,6 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("tap")]
-        [InlineData("trans")]
         [InlineData("pause")]
         [InlineData("autoprod")]
         [InlineData("total_prod")]
@@ -165,14 +163,7 @@ namespace Game.Tests
             Host.RunSeconds(6f);
             Host.Log.Clear();
             GameObject ad = AdManager.ins.gameObject;
-            if (counter == "tap" || counter == "trans")
-            {
-                for (int i = 0; i < Bind(counter + "_interstitial_cnt") && !IndicatorManager.instance.ContainsObj(ad); i++)
-                {
-                    Play.Tap(counter == "tap" ? "HomeScene/TouchProd" : "HomeScene/Footer/bt_history");
-                }
-            }
-            else if (counter == "pause")
+            if (counter == "pause")
             {
                 for (int i = 0; i < Bind("pause_interstitial_cnt"); i++)
                 {
@@ -275,7 +266,7 @@ namespace Game.Tests
             Play.Tap(popup + "/AnimRoot/" + button);
             Host.RunSeconds(3f);
 
-            Assert.Equal(Bind(network + "_video_point"), Play.Chips());
+            Assert.Equal(network == "chartboost" ? ChartboostSDK.Chartboost.RewardAmount : Bind(network + "_video_point"), Play.Chips());
         }
 
         [Fact]

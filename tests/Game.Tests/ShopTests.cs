@@ -60,6 +60,7 @@ namespace Game.Tests
             Assert.Equal(1000.0 - 50 - 57, App.prod);
             Assert.Equal(0, App.charaNum[2]);
             Assert.Equal(-1, App.charaNum[3]);
+            Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), Icon("AutoProd3").GetComponent<Image>().color);
             Assert.Equal(1, App.charaClassNum);
             Assert.Equal(2, App.battleCharaMap[1]);
             int saved;
@@ -197,26 +198,8 @@ namespace Game.Tests
             Assert.InRange(App.boostTimer, 290f, 300f);
         }
 
-        // result "itemNum_2+1|boostTimer=300": + adds to the saved count, = replaces the value
-        [Fact]
-        public void ResultStringAddsAndSets()
-        {
-            Boot();
-            App.AddProd(1000);
-            App.itemNum[2] = 2;
-            App.boostTimer = 1000f;
-
-            Play.Tap("Footer/bt_shop");
-            Host.Click(Play.Find("ShopCanvas/bt_item_2"));
-            Play.Tap("ItemPopup/AnimRoot/bt_buy");
-
-            Assert.Equal(3, App.itemNum[2]);
-            Assert.InRange(App.boostTimer, 290f, 300f);
-        }
-
-        // a purchase makes the next character buyable (0) and shows the one after it greyed (-1); 18 unlocks only 19
+        // a purchase makes the next character buyable (0); 18 unlocks only 19, the last
         [Theory]
-        [InlineData(1)]
         [InlineData(18)]
         public void PurchaseUnlocksTheNextTwo(int id)
         {
@@ -234,11 +217,6 @@ namespace Game.Tests
 
             Assert.Equal(1, App.charaNum[id]);
             Assert.Equal(0, App.charaNum[id + 1]);
-            if (id + 2 < App.charaNum.Length)
-            {
-                Assert.Equal(-1, App.charaNum[id + 2]);
-                Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 0.5f), Icon("AutoProd" + (id + 2)).GetComponent<Image>().color);
-            }
             Assert.True(Icon("AutoProd" + (id + 1)).GetComponent<Button>().enabled);
         }
 

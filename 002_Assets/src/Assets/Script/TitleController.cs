@@ -22,12 +22,4 @@ public class TitleController : MonoBehaviour
         InputManager2.instance.OnButtonUp -= OnTap;
         Application.LoadLevel(GAME_SCENE);
     }
-
-    void OnDestroy()
-    {
-        if (InputManager2.instance != null)
-        {
-            InputManager2.instance.OnButtonUp -= OnTap;
-        }
-    }
 }
