@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Behaviour
     {
-        public Vector2 size { get; set; } = new Vector2(100f, 100f);
+        public Vector2 size = new Vector2(100f, 100f);
 
         internal bool Holds(Vector2 p)
         {

@@ -99,8 +99,7 @@ namespace UnityEngine
                 GameObject obj = Node(made, parts[0]);
                 if (parts.Length > 1)
                 {
-                    float[] xyz = parts[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
-                    obj.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0f);
+                    obj.transform.localPosition = Vector(parts[1]);
                 }
                 for (int i = 2; i < parts.Length; i++)
                 {
@@ -116,11 +115,17 @@ namespace UnityEngine
                     {
                         string[] kv = assignment.Split('=');
                         FieldInfo field = type.GetField(kv[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-                        field.SetValue(added, Convert.ChangeType(kv[1], field.FieldType, CultureInfo.InvariantCulture));
+                        field.SetValue(added, field.FieldType == typeof(Vector2) ? (Vector2)Vector(kv[1]) : Convert.ChangeType(kv[1], field.FieldType, CultureInfo.InvariantCulture));
                     }
                 }
             }
             return made["."];
+        }
+
+        static Vector3 Vector(string text)
+        {
+            float[] xyz = text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            return new Vector3(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0f);
         }
 
         static GameObject Node(Dictionary<string, GameObject> made, string path)

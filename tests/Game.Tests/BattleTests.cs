@@ -145,6 +145,9 @@ namespace Game.Tests
                 Play.Tap("HomeScene/TouchProd");
             }
             Host.RunFrames(1);
+            Play.Tap("HomeScene/CharaContents/AutoProd0");
+            Play.Tap("HomeScene/Footer/bt_home");
+            Assert.True(App.nowPopupObj.name == "NextStagePopup" && App.nowWindowObj == null);
             Play.Tap("NextStagePopup/AnimRoot/bt_next");
 
             Assert.Equal(2L, App.floor);
@@ -222,6 +225,7 @@ namespace Game.Tests
             Assert.NotNull(Get<SpriteRenderer>("GameOverPopup/AnimRoot/bg").sprite);
             Assert.Equal("lose_boss01", App.sharePath);
             Assert.DoesNotContain(Host.Log, l => l.Contains("Exception"));
+            Play.Tap("GameOverPopup/AnimRoot/bt_next");
             Play.Tap("HomeScene/Footer/bt_history");
             Host.RunFrames(1);
             string status = Get<Text>("HomeScene/HistoryCanvas/status_R").text;

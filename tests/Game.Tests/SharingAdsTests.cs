@@ -65,6 +65,8 @@ namespace Game.Tests
             Clear();
             Play.Tap("NextStagePopup/AnimRoot/share_02");
             Host.RunSeconds(2f);
+            Play.Tap("NextStagePopup/AnimRoot/bt_next");
+            Play.Tap("StoryController/bt_skip");
             Play.Tap("HomeScene/Footer/bt_share");
             Host.RunFrames(3);
             Play.Tap("SharePopup/AnimRoot/share_03");
@@ -162,6 +164,7 @@ namespace Game.Tests
         public void EachCounterShowsAnInterstitialByRateWithTheIndicator(string counter)
         {
             Play.ToGame();
+            App.enemyHP = 1e15;
             Host.RunSeconds(6f);
             Host.Log.Clear();
             GameObject ad = AdManager.ins.gameObject;

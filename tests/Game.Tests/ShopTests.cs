@@ -106,8 +106,7 @@ namespace Game.Tests
 
             OpenStore();
             OnePF.OpenIAB.PayNextPurchase();
-            InAppBillingManager.instance.OnBuy(1);
-            Assert.True(IndicatorManager.instance.ContainsObj(InAppBillingManager.instance.gameObject));
+            Host.Click(Play.Find("FreePopup/AnimRoot/bt_iab_2"));
             Host.RunUntil(() => Play.Chips() == 500 && User.chip == 500, 100);
 
             Assert.Equal(500, Play.Chips());
@@ -122,14 +121,16 @@ namespace Game.Tests
             Boot();
 
             OpenStore();
-            InAppBillingManager.instance.OnBuy(0);
-            Assert.True(IndicatorManager.instance.ContainsObj(InAppBillingManager.instance.gameObject));
-            InAppBillingManager.instance.OnBuy(3);
+            Host.Click(Play.Find("FreePopup/AnimRoot/bt_iab_1"));
+            Host.RunFrames(30);
+            Host.Click(Play.Find("FreePopup/AnimRoot/bt_iab_3"));
             Host.RunFrames(30);
 
             Assert.False(IndicatorManager.instance.ContainsObj(InAppBillingManager.instance.gameObject));
-            Assert.Contains(Host.Log, l => l.Contains("purchaseFailedEvent"));
-            Assert.Single(Host.Log, l => l.Contains("[OpenIAB] purchase "));
+            Assert.Equal(2, Host.Log.FindAll(l => l.Contains("purchaseFailedEvent: purchase not paid")).Count);
+            Assert.Contains("[OpenIAB] purchase chip_1200", Host.Log);
+            Play.Tap("FreePopup/AnimRoot/bt_close");
+            Assert.Null(GameObject.Find("FreePopup"));
             Assert.DoesNotContain(Host.Log, l => l.Contains("consumePurchase"));
             Assert.Equal(0, Play.Chips());
             Assert.Equal(0, User.chip);

@@ -34,7 +34,7 @@ public class InputManager : MonoBehaviour
     private string[] CANCEL_SE_ResponseObj = new string[] { "bt_close"};
 
     [SerializeField][Header("InputManagerが消してもいいオブジェクト.")]
-    private string[] PermitDeleteObj = new string[] { "CharaPopup", "SharePopup", "ShareBoostPopup", "ReviewPopup", "ItemPopup", "NextStagePopup", "GameOverPopup", "BossPopup", "Console", "TutorialPopup", "CharaShopCanvas", "ShopCanvas", "HistoryCanvas"};
+    private string[] PermitDeleteObj = new string[] { "CharaPopup", "SharePopup", "ShareBoostPopup", "ReviewPopup", "ItemPopup", "NextStagePopup", "GameOverPopup", "BossPopup", "Console", "TutorialPopup", "CharaShopCanvas", "ShopCanvas", "HistoryCanvas", "FreePopup"};
 
     public bool isNoResponseObj;
 
