@@ -251,8 +251,10 @@ namespace UnityEngine
             return mb.enabled && !mb.destroyed && !mb.doomed && mb.go.Live && !mb.go.Doomed;
         }
 
+        // while a WWW is in flight a frame lasts up to one frame time of real time, as on a device
         internal static void RunFrame()
         {
+            var clock = Stopwatch.StartNew();
             inFrame = true;
             try
             {
@@ -300,6 +302,10 @@ namespace UnityEngine
             finally
             {
                 inFrame = false;
+            }
+            while (WWW.inFlight > 0 && clock.Elapsed.TotalSeconds < Host.FrameTime)
+            {
+                Thread.Sleep(1);
             }
         }
 

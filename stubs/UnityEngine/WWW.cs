@@ -17,6 +17,7 @@ namespace UnityEngine
         byte[] result = new byte[0];
         string failure;
         string decoded;
+        internal static int inFlight;
 
         public WWW(string url) : this(url, null)
         {
@@ -27,6 +28,7 @@ namespace UnityEngine
             this.url = url;
             string target = Map(url);
             byte[] body = form == null ? null : form.Encode();
+            Interlocked.Increment(ref inFlight);
             new Thread(() => Fetch(target, body)) { IsBackground = true }.Start();
         }
 
@@ -163,6 +165,7 @@ namespace UnityEngine
                 failure = e.Message;
             }
             done = true;
+            Interlocked.Decrement(ref inFlight);
         }
 
         byte[] Get(string target, byte[] body)

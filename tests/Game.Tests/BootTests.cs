@@ -1,5 +1,7 @@
+using System.IO;
 using Example;
 using UnityEngine;
+using UnityEngine.UI;
 using VelriNex;
 using Xunit;
 
@@ -21,19 +23,24 @@ namespace Game.Tests
             Assert.Equal(1L, App.floor);
             Assert.Equal(double.Parse(App.stagedata[0][1]), App.enemyHP);
             Assert.Equal(Play.Chips(), User.chip);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "se/touch.wav")));
+            Assert.NotNull(Play.Find("HomeScene/CharaContents/AutoProd0").GetComponent<Image>().sprite);
+            Assert.NotNull(Play.Find("HomeScene/CharaContents/BOSS0").GetComponent<Image>().sprite);
         }
 
         [Fact]
-        public void SavedGameResumesItsFloor()
+        public void ASecondBootResumesTheSavedFloorAndDownloadsNothing()
         {
             string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-resume-" + System.Guid.NewGuid().ToString("N"));
             Play.ToGame(dataPath: data);
             App.floor = 3;
             UserDataManager.instance.AppToUser();
             User.Save(true);
+            Directory.Delete(Path.Combine(data, "zip"), true);
 
             Play.ToGame(dataPath: data);
 
+            Assert.Empty(Directory.GetFiles(Path.Combine(data, "zip")));
             Assert.Equal(3L, App.floor);
             Assert.Equal(double.Parse(App.stagedata[2][1]), App.enemyHP);
         }

@@ -73,24 +73,16 @@ namespace Game.Tests
             AudioSource bgm = sources[0];
             AudioSource[] se = sources.Skip(1).Take(3).ToArray();
 
-            SoundManager.instance.Play("bgm/STAGE_1.mp3", true);
-            Host.RunSeconds(5f);
             Assert.True(bgm.isPlaying && bgm.loop);
             Assert.Equal("STAGE_1", bgm.clip.name);
 
-            Play.Tap("HomeScene/TouchProd");
-            Host.RunFrames(5);
-            Assert.Contains(Host.Log, l => l.StartsWith("Couldn't open file") && l.EndsWith("se/touch.wav"));
-            Assert.DoesNotContain(se, s => s.isPlaying);
-
-            Assert.True(ServerManager.instance.Download(Server.AMS_DOWNLOAD, "se.zip", "zip", 0f));
-            Assert.True(Host.RunUntil(() => ServerManager.instance.status == 0, 300));
             for (int i = 0; i < 4; i++)
             {
                 Play.Tap("HomeScene/TouchProd");
                 Host.RunUntil(() => se.Count(s => s.isPlaying) > i, 10);
             }
             Assert.All(se, s => Assert.True(s.isPlaying && s.clip.name == "se/touch.wav"));
+            Assert.DoesNotContain(Host.Log, l => l.StartsWith("Couldn't open file"));
             Host.RunSeconds(1f);
             Assert.DoesNotContain(se, s => s.isPlaying);
 
@@ -101,6 +93,8 @@ namespace Game.Tests
             Host.RunFrames(2);
             Assert.Equal(0.25f, bgm.volume);
             Assert.All(sources, s => Assert.True(s.mute));
+            Play.Tap("ShopCanvas/bt_close");
+            Assert.True(Host.RunUntil(() => se.Any(s => s.isPlaying && s.clip.name == "se/cancel.wav"), 10));
         }
 
         [Fact]
@@ -165,6 +159,8 @@ namespace Game.Tests
             Play.ToGame();
             string dir = Application.persistentDataPath;
             string served = Path.Combine(Program.FindRepo(), "ServerData");
+            Directory.Delete(Path.Combine(dir, "se"), true);
+            File.Delete(Path.Combine(dir, "zip/se.zip"));
 
             Fetch("in_game_const.txt", "txt", 0);
             Fetch("la_jp/tableItem.txt", "csv", 0);

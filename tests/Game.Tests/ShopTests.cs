@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using VelriNex;
@@ -46,8 +45,6 @@ namespace Game.Tests
         {
             Boot();
             App.AddProd(1000);
-            Directory.CreateDirectory(Host.PersistentDataPath + "/chara");
-            File.WriteAllBytes(Host.PersistentDataPath + "/chara/usagi01_1.png", new byte[8]);
 
             Play.Tap("Footer/bt_home");
             Host.RunFrames(1);
@@ -83,6 +80,7 @@ namespace Game.Tests
             Play.Tap("Footer/bt_shop");
             Host.Click(Play.Find("ShopCanvas/bt_item_1"));
             Assert.Contains("SPチャージ", Play.Find("ItemPopup/AnimRoot/mes").GetComponent<TextMesh>().text);
+            Assert.NotNull(Play.Find("ItemPopup/AnimRoot/thum").GetComponent<SpriteRenderer>().sprite);
             Play.Tap("ItemPopup/AnimRoot/bt_buy");
             Host.RunFrames(1);
             Assert.Null(GameObject.Find("ItemPopup"));

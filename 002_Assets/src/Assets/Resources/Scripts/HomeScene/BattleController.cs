@@ -8,6 +8,10 @@ public class BattleController : MonoBehaviour {
     float effectTimer;
     float stageStartTimer;
 
+    void Start () {
+        SoundManager.instance.Play("bgm/STAGE_1.mp3", true);
+    }
+
     void Update () {
         if(!App.isInit || App.isFinish) return;
         float dt = Time.deltaTime;
