@@ -51,6 +51,8 @@ public partial class ServerManager
     // ログイン後: セーブデータと現在のフロアを読み込む
     void InitGame()
     {
+        // 新しいゲームはSP攻撃のクールダウン中から(セーブデータがあればその値)
+        App.spAttackTimer = (float)Calc.Num("sp_attack_max");
         UserDataManager.instance.UserToApp();
         if (App.chara != null)
         {

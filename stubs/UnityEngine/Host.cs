@@ -133,6 +133,10 @@ namespace UnityEngine
             {
                 Engine.Send(mb, "OnApplicationPause", paused, true);
             }
+            if (paused)
+            {
+                PlayerPrefs.Save();
+            }
         }
 
         public static void Later(Action a, int frames = 1)

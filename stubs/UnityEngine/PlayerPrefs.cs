@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: PlayerPrefs (kept in memory, written by Save to a file in persistentDataPath) and SystemInfo.
+// Stand-in for the Unity engine: PlayerPrefs (kept in memory, written to a file in persistentDataPath by Save and when the app pauses or quits) and SystemInfo.
 using System;
 using System.Collections.Generic;
 using System.IO;

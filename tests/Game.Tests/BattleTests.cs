@@ -79,6 +79,8 @@ namespace Game.Tests
         public void SpAttackFiresCoolsDownAndRecharges()
         {
             Play.ToGame();
+            App.spAttackTimer = 0;
+            Host.RunFrames(1);
             var gage = Play.Find("HomeScene/EffectGage");
             var anim = Get<Animator>("HomeScene/SpecialAnimation");
             Assert.True(gage.GetComponent<BoxCollider2D>().enabled);
@@ -202,6 +204,7 @@ namespace Game.Tests
             Play.ToGame();
             App.floor = 3;
             App.LoadFloorData();
+            App.spAttackTimer = 0;
             Host.RunSeconds(0.5f);
 
             Assert.Equal("70/70", Get<Text>("HomeScene/EnemyHPText").text);

@@ -24,18 +24,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SavedGameResumesItsFloor()
+        public void SavedGameResumesItsFloorAndWhatWasPlayedBeforeThePause()
         {
             string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-resume-" + System.Guid.NewGuid().ToString("N"));
             Play.ToGame(dataPath: data);
             App.floor = 3;
             UserDataManager.instance.AppToUser();
-            User.Save(true);
+            App.AddProd(50);
+            Play.Tap("HomeScene/TouchProd");
+            Play.Tap("Footer/bt_home");
+            Host.RunFrames(1);
+            Play.Tap("CharaShopCanvas/AutoProd1");
+            Play.Tap("CharaPopup/AnimRoot/bt_buy");
+            Host.Pause(true);
 
-            Play.ToGame(dataPath: data);
+            Play.ToGame(tutorialDone: false, dataPath: data);
 
             Assert.Equal(3L, App.floor);
-            Assert.Equal(double.Parse(App.stagedata[2][1]), App.enemyHP);
+            Assert.Equal(double.Parse(App.stagedata[2][1]), App.EnemyMAXHP);
+            Assert.Equal(1, App.tapCnt);
+            Assert.Equal(1, App.charaNum[1]);
+            Assert.True(App.isTutorial[TutorialController.tutorialMAX]);
         }
 
         [Fact]

@@ -26,7 +26,7 @@ namespace Game.Tests
         {
             long last = Now() - away;
             User.SetData<long>("resumeTimer", last);
-            User.SetData<float>("spAttackTimer", 50f);
+            App.spAttackTimer = 50f;
             Host.Pause(true);
             Host.Pause(false);
             Assert.True(Host.RunUntil(() => App.oldResumeTimer == last, 300));

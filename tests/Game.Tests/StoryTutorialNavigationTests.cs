@@ -165,6 +165,9 @@ namespace Game.Tests
             ClosePopup();
             Host.RunSeconds(0.5f);
             AssertArrowOver(1, "HomeScene/BOSS");
+            double full = App.enemyHP;
+            Play.Tap("HomeScene/EffectGage");
+            Assert.Equal(full, App.enemyHP);
 
             for (int i = 0; i < 10; i++)
             {
@@ -224,6 +227,8 @@ namespace Game.Tests
         {
             Play.ToGame(tutorialDone: false);
             double hp = App.enemyHP;
+            Host.RunSeconds(120f);
+            Assert.Equal(App.FriendMAXHP, App.friendHP);
             Play.Tap("HomeScene/TouchProd");
             Assert.Equal(hp, App.enemyHP);
             ClosePopup();

@@ -1,12 +1,11 @@
 using UnityEngine;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace VelriNex
 {
 	public static class User
 	{
-		const string PREFS_KEY = "UserData";
+		const string PREFS_KEY = "UserData_";
 
 		public static string language;
 		public static string languageDir;
@@ -15,16 +14,12 @@ namespace VelriNex
 		public static SystemLanguage systemLanguage;
 		public static int chip;
 
-		// セーブデータ: キーごとに文字列で持つ
-		static Dictionary<string, string> data;
-		static bool isDirty;
-
 		static User()
 		{
 			Load();
 		}
 
-		// 端末の言語と PlayerPrefs のセーブデータを読み込む
+		// 端末の言語
 		public static void Load()
 		{
 			systemLanguage = Application.systemLanguage;
@@ -43,24 +38,13 @@ namespace VelriNex
 				langName = "la_en";
 			}
 			chip = 0;
-
-			data = new Dictionary<string, string>();
-			isDirty = false;
-			foreach (string pair in PlayerPrefs.GetString(PREFS_KEY).Split('&'))
-			{
-				int eq = pair.IndexOf('=');
-				if (eq > 0)
-				{
-					data[System.Uri.UnescapeDataString(pair.Substring(0, eq))] = System.Uri.UnescapeDataString(pair.Substring(eq + 1));
-				}
-			}
 		}
 
+		// セーブデータ: キーごとに文字列で PlayerPrefs に持つ (アプリのポーズ・終了時に保存される)
 		public static void SetData<T>(string key, T value)
 		{
 			object boxed = value;
-			data[key] = boxed is double ? ((double)boxed).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(value, CultureInfo.InvariantCulture);
-			isDirty = true;
+			PlayerPrefs.SetString(PREFS_KEY + key, boxed is double ? ((double)boxed).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(value, CultureInfo.InvariantCulture));
 		}
 
 		// 無いキーは既定値
@@ -82,14 +66,13 @@ namespace VelriNex
 		static bool TryGet<T>(string key, out T value)
 		{
 			value = default(T);
-			string text;
-			if (!data.TryGetValue(key, out text))
+			if (!PlayerPrefs.HasKey(PREFS_KEY + key))
 			{
 				return false;
 			}
 			try
 			{
-				value = (T)System.Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+				value = (T)System.Convert.ChangeType(PlayerPrefs.GetString(PREFS_KEY + key), typeof(T), CultureInfo.InvariantCulture);
 				return true;
 			}
 			catch (System.Exception)
@@ -98,21 +81,9 @@ namespace VelriNex
 			}
 		}
 
-		// isForce が false なら変更があったときだけ書き込む
 		public static void Save(bool isForce)
 		{
-			if (!isDirty && !isForce)
-			{
-				return;
-			}
-			List<string> pairs = new List<string>();
-			foreach (KeyValuePair<string, string> kv in data)
-			{
-				pairs.Add(System.Uri.EscapeDataString(kv.Key) + "=" + System.Uri.EscapeDataString(kv.Value));
-			}
-			PlayerPrefs.SetString(PREFS_KEY, string.Join("&", pairs.ToArray()));
 			PlayerPrefs.Save();
-			isDirty = false;
 		}
 	}
 }

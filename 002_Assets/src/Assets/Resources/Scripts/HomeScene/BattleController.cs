@@ -23,7 +23,7 @@ public class BattleController : MonoBehaviour {
             double dps = 0;
             foreach(double speed in App.charaSpeed) dps += speed;
             App.isClearAnim = dps > 0 && App.AddDamage(-dps * dt, false);
-            if(!App.isClearAnim){
+            if(!App.isClearAnim && TutorialController.instance.TouchProd()){
                 App.friendHP = System.Math.Max(0, App.friendHP - App.enemyAttack * dt);
                 User.SetData<double>("friendHP", App.friendHP);
                 if(App.friendHP <= 0){
