@@ -133,6 +133,10 @@ namespace UnityEngine
             {
                 Engine.Send(mb, "OnApplicationPause", paused, true);
             }
+            if (paused)
+            {
+                PlayerPrefs.Save();
+            }
         }
 
         // the device's memory warning, which its native side sends to the object named "MemoryManager"
