@@ -207,7 +207,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
 
         if (!AD_NoahManager.instance.IsOpenWallCheck())
         {
-            order = order.Replace("noah_video", string.Empty).Replace("noah", string.Empty);
+            order = order.Replace("noah_video", string.Empty).Replace("noah", string.Empty).Trim('|');
         }
         if (order == string.Empty)
         {
@@ -220,7 +220,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
     {
         if (!AD_NoahManager.instance.IsOpenWallCheck())
         {
-            order = order.Replace("noah_video", string.Empty).Replace("noah", string.Empty);
+            order = order.Replace("noah_video", string.Empty).Replace("noah", string.Empty).Trim('|');
         }
         if (order == string.Empty)
         {
@@ -436,7 +436,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
             }
         }
 
-        if (delayInter > 0f)
+        if (delayInter > 0f && selectAdInterType != string.Empty)
         {
             delayInter -= Time.deltaTime;
             if (delayInter <= 0f)
@@ -844,6 +844,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
 
     public void ShowAutoProdInter(int n)
     {
+        if (autoProdCnt == null) return;
 		for (int i = 0; i < autoProdCnt.Length; ++i)
 		{
 			if (autoProdRange[i * 2] <= n && n <= autoProdRange[i * 2 + 1])

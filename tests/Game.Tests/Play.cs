@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Example;
@@ -34,21 +35,27 @@ namespace Game.Tests
             }
         }
 
-        // A fresh device: new data folder, nothing saved, the "Start" scene loaded.
-        public static void Start(string dataPath = null)
+        // A fresh device: new data folder, nothing saved, the "Start" scene loaded. `bind` edits the server's
+        // settings as they arrive, before the managers read them.
+        public static void Start(string dataPath = null, Action<Dictionary<string, string>> bind = null)
         {
             Host.Reset();
             Host.PersistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Host.PersistentDataPath);
             Scenes.Register();
+            VelriNex.Server.bind = null;
             Host.LoadScene(Scenes.Start);
+            if (bind != null && Host.RunUntil(() => VelriNex.Server.bind != null, 300))
+            {
+                bind(VelriNex.Server.bind);
+            }
         }
 
         // Start, title, one tap, the game scene with the saved game loaded.
-        public static void ToGame(bool tutorialDone = true, string dataPath = null)
+        public static void ToGame(bool tutorialDone = true, string dataPath = null, Action<Dictionary<string, string>> bind = null)
         {
             var unused = Server;
-            Start(dataPath);
+            Start(dataPath, bind);
             TitleView title = Program.ToTitle();
             if (title == null || !Program.ToGame(title))
             {

@@ -222,6 +222,46 @@ namespace Game.Tests
             Assert.Equal("[AdStir] banner adstir_banner shown", Host.Log.Last(l => l.Contains(" banner ")));
         }
 
+        // an AdMob interstitial's callback comes once the ad has closed, not while it loads or shows
+        [Fact]
+        public void AdMobInterstitialCallsBackWhenItCloses()
+        {
+            Play.ToGame();
+            Rates("inter_rate_jp_tap_{0}", new[] { "admob", "amoad", "chartboost", "adstir" }, 100, 0, 0, 0);
+            Host.RunSeconds(6f);
+            AdManager.ins.ShowInterstitial("tap_inter");
+            Host.RunSeconds(6f);
+            bool called = false;
+            Host.Log.Clear();
+
+            AdManager.ins.ShowInterstitial("tap_inter", () => called = true);
+            Assert.True(Host.RunUntil(() => Host.Log.Contains("HandleInterstitialOpened event received"), 100));
+            Assert.False(called);
+            Assert.True(Host.RunUntil(() => called, 10));
+            Assert.Contains("HandleInterstitialClosed event received", Host.Log);
+        }
+
+        // what the server leaves out or turns off: the game still boots, buys and shows no interstitial unasked
+        [Theory]
+        [InlineData("amoad_banner_sid", "")]
+        [InlineData("banner_ad_switching_seconds", "")]
+        [InlineData("is_start_interstitial", "0")]
+        public void ServerSettingsLeftEmptyOrOffStillBootAndPlay(string key, string value)
+        {
+            Play.ToGame(bind: b => b[key] = value);
+            App.AddProd(500);
+            Play.Tap("HomeScene/CharaContents/AutoProd0");
+            Play.Tap("CharaPopup/AnimRoot/bt_buy");
+            Host.RunSeconds(2f);
+
+            Assert.Equal(1, App.charaNum[0]);
+            Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
+            if (key == "is_start_interstitial")
+            {
+                Assert.DoesNotContain(Host.Log, l => l.StartsWith("[AdMob] load interstitial") || l.StartsWith("[AMoAd] interstitial"));
+            }
+        }
+
         [Fact]
         public void InterstitialRatesPickTheNetworkWhoseRangeHoldsTheDraw()
         {
@@ -315,6 +355,53 @@ namespace Game.Tests
             Assert.False(Host.QuitRequested);
             Host.RunSeconds(6f);
             Assert.True(Host.QuitRequested);
+        }
+
+        // with the offer wall closed, an order of Noah videos only leaves no video to play: the button hides
+        [Fact]
+        public void RewardVideoButtonHidesWhenItsOrderHasOnlyClosedNoahVideos()
+        {
+            Play.ToGame();
+            Server.bind["reward_video_nextstage_order"] = "noah_video|noah";
+            AD_NoahManager.consumer_key = string.Empty;
+            Host.Pause(true);
+            Host.Pause(false);
+            Host.RunSeconds(1f);
+            Clear();
+
+            Assert.NotNull(GameObject.Find("NextStagePopup/AnimRoot/bt_next"));
+            Assert.Null(GameObject.Find("NextStagePopup/AnimRoot/bt_adstir_nextstage"));
+            Assert.DoesNotContain(Host.Log, l => l.StartsWith("Exception"));
+        }
+
+        // a scene that holds a second Noah manager keeps the first one's connection and banner
+        [Fact]
+        public void ASecondNoahManagerLeavesTheSdkOpen()
+        {
+            Play.ToGame();
+            new GameObject("Noah").AddComponent<AD_NoahManager>();
+            Host.RunFrames(2);
+
+            Assert.DoesNotContain("[Noah] close", Host.Log);
+            Assert.DoesNotContain("[Noah] suspend", Host.Log);
+        }
+
+        // a reconnect on resume, while the closed banner's answer is still on its way, runs only its own steps
+        [Fact]
+        public void ResumeReconnectsNoahInOrderWhileItsBannerCloses()
+        {
+            Play.ToGame();
+            Rates("banner_rate_jp_{0}", Banners, 0, 0, 0, 100, 0, 0);
+            Host.RunSeconds(Bind("banner_ad_switching_seconds") + 1);
+            Assert.True(AD_NoahManager.instance.isShowingBanner);
+            Host.Log.Clear();
+
+            Host.Pause(true);
+            Host.Pause(false);
+            Host.RunSeconds(1f);
+
+            Assert.Equal(new[] { "Noah Connect Finished", "Noah SetGUID Finished" }, Host.Log.Where(l => l.StartsWith("Noah Connect Finished") || l.StartsWith("Noah SetGUID Finished")));
+            Assert.True(Host.Log.FindIndex(l => l.StartsWith("Noah OnConnect")) < Host.Log.IndexOf("Noah Connect Finished"));
         }
 
         [Theory]

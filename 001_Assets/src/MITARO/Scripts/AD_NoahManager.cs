@@ -188,7 +188,7 @@ public class AD_NoahManager : MonoBehaviour, NoahUnity.NoahHandlerInterface
 		GameObject.DontDestroyOnLoad (this.gameObject);
 		this.gameObject.name = "Noah";
 
-		Screen.sleepTimeout = 0;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		isConnected = false;
 	}
@@ -299,6 +299,8 @@ public class AD_NoahManager : MonoBehaviour, NoahUnity.NoahHandlerInterface
 	
 	public void OnDestroy ()
 	{
+		if (instance != this) return;
+
 		NoahUnity.Noah.Instance.Suspend();
 		
 		isHideForAutoRate = true;
@@ -605,11 +607,9 @@ public class AD_NoahManager : MonoBehaviour, NoahUnity.NoahHandlerInterface
                 Debug.Log ("Hide Noah Banner For Close");
                 isHideForClose = true;
             }
-			OK ();
 			break;
 		case NoahUnity.Noah.ResultState.Change:
             //画像が切り替わった.
-			OK ();
 			break;
 		}
 	}

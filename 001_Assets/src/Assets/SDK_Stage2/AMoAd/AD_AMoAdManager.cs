@@ -309,7 +309,7 @@ public class AD_AMoAdManager : MonoBehaviour
 
         timePauser = new TimePauser(new GameObject[0]);
 
-        while (VelriNex.Server.GetBind("amoad_banner_sid") == string.Empty)
+        while (VelriNex.Server.bind == null)
         {
              yield return null;
         }

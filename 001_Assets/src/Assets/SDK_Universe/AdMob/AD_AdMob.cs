@@ -168,7 +168,7 @@ public class AD_AdMob : MonoBehaviour
         bannerView = new BannerView(bannerID, AdSize.SmartBanner, AdPosition.Bottom);
         bannerView.OnAdLoaded += HandleAdLoaded;
         bannerView.OnAdFailedToLoad += HandleAdFailedToLoad;
-        bannerView.OnAdLoaded += HandleAdOpened;
+        bannerView.OnAdOpening += HandleAdOpened;
         bannerView.OnAdClosed += HandleAdClosed;
         bannerView.OnAdLeavingApplication += HandleAdLeftApplication;
         bannerView.LoadAd(createAdRequest());
@@ -295,7 +295,10 @@ public class AD_AdMob : MonoBehaviour
 
             if (!isInterstitialShow)
             {
-                Interruption();
+                if (timeoutTimer > 0)
+                {
+                    Interruption();
+                }
                 continue;
             }
 
@@ -306,13 +309,14 @@ public class AD_AdMob : MonoBehaviour
             }
             else
             {
-                timeoutTimer -= 0.03f;
+                timeoutTimer -= 1f;
 
                 if (timeoutTimer <= 0 || Application.internetReachability == NetworkReachability.NotReachable)
                 {
                     ServerManager.instance.ServerErrorDialog();
                     Interruption();
                     interstitial[AdManager.instance.interstitial_type].Destroy();
+                    continue;
                 }
             }
             yield return new WaitForSeconds(1);
@@ -412,6 +416,7 @@ public class AD_AdMob : MonoBehaviour
     {
         AdManager.instance.DeactiveInterstitial(1);
         IndicatorManager.instance.Hide(gameObject);
+        AdManager.instance.DelayInterCallback();
         MonoBehaviour.print("HandleInterstitialClosed event received");
     }
 
