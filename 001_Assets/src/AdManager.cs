@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System;
 using System.Text;
 using VelriNex;
+using System.Globalization;
 
 public class AdManager : MonoBehaviour, IRecieverMessage
 {
@@ -299,7 +300,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
 		{
 			int.TryParse(Server.GetBind(BANNER_AD_SWITCHING_SECONDS_KEY), out bannerAdSwitchingSeconds);
 			int.TryParse(Server.GetBind(PAUSE_CNT_KEY), out pauseCntMAX);
-			float.TryParse(Server.GetBind("delay_inter_time"), out delayInter);
+			float.TryParse(Server.GetBind("delay_inter_time"), NumberStyles.Float, CultureInfo.InvariantCulture, out delayInter);
 
 			string[] aiRange = Server.GetBind(AI_RANGE_KEY).Split(new char[]{'|'});
 			if (aiRange.Length >= 1)
@@ -639,7 +640,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
                 continue;
             }
 
-            float.TryParse(Server.GetBind(string.Format(this.BANNER_RATE_KEY, User.languageFile, this.bannerTypeNames[i])), out rates[i]);
+            float.TryParse(Server.GetBind(string.Format(this.BANNER_RATE_KEY, User.languageFile, this.bannerTypeNames[i])), NumberStyles.Float, CultureInfo.InvariantCulture, out rates[i]);
             totalRate += rates[i];
         }
 
@@ -722,7 +723,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
         float totalRate = 0;
         for (int i = 0; i < rates.Length; ++i)
         {
-            float.TryParse(Server.GetBind(string.Format(this.INTER_RATE_KEY, User.languageFile, _inter_type, this.interTypeNames[i])), out rates[i]);
+            float.TryParse(Server.GetBind(string.Format(this.INTER_RATE_KEY, User.languageFile, _inter_type, this.interTypeNames[i])), NumberStyles.Float, CultureInfo.InvariantCulture, out rates[i]);
             totalRate += rates[i];
         }
 
@@ -907,7 +908,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage
             double.TryParse(p["x"], out sx);
             for (int i = 0; i < strArr.Length; ++i)
             {
-                if (!double.TryParse(strArr[i], out this.totalProdTarget[n])) continue;
+                if (!double.TryParse(strArr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out this.totalProdTarget[n])) continue;
 
                 if (sx >= this.totalProdTarget[n])
                 {

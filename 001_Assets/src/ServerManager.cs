@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Tapjoy;
 using System;
 using System.Security.Cryptography;
+using System.Globalization;
 
 public partial class ServerManager : MonoBehaviour
 {
@@ -149,6 +150,7 @@ public partial class ServerManager : MonoBehaviour
             if (www.error != null)
             {
                 Debug.Log("in_game_const読み込み失敗");
+                data = string.Empty;
             }
             else
             {
@@ -164,6 +166,7 @@ public partial class ServerManager : MonoBehaviour
             if (www.error != null)
             {
                 Debug.Log("tableItem読み込み失敗");
+                data = string.Empty;
             }
             else
             {
@@ -179,6 +182,7 @@ public partial class ServerManager : MonoBehaviour
             if (www.error != null)
             {
                 Debug.Log("tableProd読み込み失敗");
+                data = string.Empty;
             }
             else
             {
@@ -194,6 +198,7 @@ public partial class ServerManager : MonoBehaviour
             if (www.error != null)
             {
                 Debug.Log("tableFloor読み込み失敗");
+                data = string.Empty;
             }
             else
             {
@@ -209,6 +214,7 @@ public partial class ServerManager : MonoBehaviour
             if (www.error != null)
             {
                 Debug.Log("tableSimplePopup読み込み失敗");
+                data = string.Empty;
             }
             else
             {
@@ -247,7 +253,7 @@ public partial class ServerManager : MonoBehaviour
             }
 
             float tmp = 0f;
-            float.TryParse(n[1], out tmp);
+            float.TryParse(n[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tmp);
 
             App.num.Add(n[0], tmp);
         }
@@ -633,6 +639,9 @@ public partial class ServerManager : MonoBehaviour
 
             if (www.error != null)
             {
+                if(callback != null) {
+                    callback(false);
+                }
                 yield break;
             }
 

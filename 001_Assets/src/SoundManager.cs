@@ -34,7 +34,7 @@ public class SoundManager : MonoBehaviour {
           }
           else
           {
-            PlaySE((AudioClip)Resources.Load("SE" + s));
+            PlaySE((AudioClip)Resources.Load("SE/" + s));
           }
     
           return;

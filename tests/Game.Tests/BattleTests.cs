@@ -261,6 +261,10 @@ namespace Game.Tests
             splash.SendMessage("AnimEnd");
             Host.RunFrames(1);
             Assert.True(splash == null);
+
+            App.enemyHP = 1e36;
+            Host.RunSeconds(0.3f);
+            Assert.StartsWith("1000Dc/", Get<Text>("HomeScene/EnemyHPText").text);
         }
 
         [Fact]

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Example;
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,6 +56,84 @@ namespace Game.Tests
             Assert.Equal(1, App.tapCnt);
             Assert.Equal(1, App.charaNum[1]);
             Assert.True(App.isTutorial[TutorialController.tutorialMAX]);
+        }
+
+        // the title's tap goes once to the frontmost of the colliders under it, children by their world depth
+        [Fact]
+        public void TitleTapGoesToTheFrontmostColliderOnce()
+        {
+            var unused = Play.Server;
+            Play.Start();
+            TitleView title = Program.ToTitle();
+            GameObject front = Box(title.transform, -1f);
+            GameObject back = Box(title.transform, 5f);
+            back.GetComponent<BoxCollider2D>().enabled = false;
+            Box(back.transform, -3f);
+            var downs = new List<GameObject>();
+            InputManager2.instance.OnButtonDown += downs.Add;
+
+            Assert.True(Program.ToGame(title));
+            Assert.Equal(new[] { front }, downs);
+        }
+
+        static GameObject Box(Transform parent, float z)
+        {
+            var go = new GameObject("box");
+            go.transform.SetParent(parent);
+            go.transform.localPosition = new Vector3(0f, 0f, z);
+            go.AddComponent<BoxCollider2D>().size = new Vector2(640f, 1136f);
+            return go;
+        }
+
+        // a table that fails to download stays empty rather than taking the text of the one before it
+        [Fact]
+        public void AConstantsTableThatFailsToDownloadIsLeftEmpty()
+        {
+            var unused = Play.Server;
+            string root = Server.APP_ROOT;
+            string served = Path.Combine(Program.FindRepo(), "ServerData");
+            string copy = Path.Combine(Path.GetTempPath(), "game-tests-served-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(served, "*", SearchOption.AllDirectories))
+            {
+                string to = copy + file.Substring(served.Length);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            File.Delete(Path.Combine(copy, "in_game_const.txt"));
+            using (var partial = new GameServer.LocalServer())
+            {
+                partial.Start(copy);
+                Server.APP_ROOT = partial.Root;
+                try
+                {
+                    Play.Start();
+                    Assert.True(Host.RunUntil(() => ServerManager.instance.isServerInited, 600));
+                }
+                finally
+                {
+                    Server.APP_ROOT = root;
+                }
+            }
+            Assert.NotEmpty(App.GetLang("is_debug"));
+            Assert.Empty(App.num);
+        }
+
+        // a device whose language writes decimals with a comma reads the served constants as they are written
+        [Fact]
+        public void ConstantsReadTheSameWhereTheDecimalMarkIsAComma()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
+            try
+            {
+                Play.ToGame();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(0.02f, App.num["chara_damage_rate"]);
+            Assert.Equal(1.15f, App.num["chara_cost_rate"]);
         }
 
         [Fact]

@@ -178,6 +178,25 @@ namespace Game.Tests
             ServerManager.instance.StartCoroutine(ServerManager.instance.GetNowTimeFormat());
             Assert.True(Host.RunUntil(() => ServerManager.instance.time != string.Empty, 300));
             Assert.Matches(@"^\d{4}/\d\d/\d\d \d\d:\d\d:\d\d$", ServerManager.instance.time);
+
+            // the time request answers its caller even when the server can't be reached
+            string root = Server.APP_ROOT;
+            using (var stopped = new GameServer.LocalServer())
+            {
+                stopped.Start(Program.FindRepo());
+                Server.APP_ROOT = stopped.Root;
+            }
+            bool? answer = null;
+            try
+            {
+                ServerManager.instance.StartCoroutine(ServerManager.instance.GetNowTime(ok => answer = ok));
+                Host.RunUntil(() => answer != null, 300);
+            }
+            finally
+            {
+                Server.APP_ROOT = root;
+            }
+            Assert.Equal(false, answer);
         }
 
         static void Fetch(string name, string type, int split)

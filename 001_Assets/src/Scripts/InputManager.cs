@@ -75,16 +75,16 @@ public class InputManager2 : MonoBehaviour
 				{
 					if(obj != null)
 					{
-						if(obj.transform.position.z <= hit.transform.localPosition.z)
+						if(obj.transform.position.z <= hit.transform.position.z)
 							continue;
 					}
 
 					obj = hit.collider.gameObject;
-
-					if(obj && OnButtonDown != null)
-						OnButtonDown(obj);
 				}
 			}
+
+			if(obj && OnButtonDown != null)
+				OnButtonDown(obj);
 		}
 
 		if(Input.GetMouseButton(0))

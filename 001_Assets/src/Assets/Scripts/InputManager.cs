@@ -3,6 +3,7 @@ using System.Collections;
 using VelriNex;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class InputManager : MonoBehaviour
 {
@@ -359,6 +360,7 @@ public class InputManager : MonoBehaviour
 
                     if (!isMulti)
                     {
+                        multi[i] = null;
                         continue;
                     }
 
@@ -707,13 +709,13 @@ public class InputManager : MonoBehaviour
                 limit = int.MaxValue;
             }
 
-            if (num >= 0 && num <= limit)
+            if (num >= 0 && num < limit)
             {
                 double prod = 0;
                 double cost = 0;
 
-                double.TryParse(item[2], out prod);
-                double.TryParse(item[3], out cost);
+                double.TryParse(item[2], NumberStyles.Float, CultureInfo.InvariantCulture, out prod);
+                double.TryParse(item[3], NumberStyles.Float, CultureInfo.InvariantCulture, out cost);
 
                 prod = Calc.CostChara(prod, num, App.selectPopupCharaID);
 
@@ -1562,7 +1564,7 @@ public class InputManager : MonoBehaviour
                 long.TryParse(Server.GetBind("debug_warp_goto_floor"), out App.floor);
                 App.stage = (int)(App.floor % (App.stagedata.GetLength(0) - 1));
                 App.loopcnt = (int)(App.floor / (App.stagedata.GetLength(0) - 1));
-                double.TryParse(Server.GetBind("debug_warp_getE"), out App.prod);
+                double.TryParse(Server.GetBind("debug_warp_getE"), NumberStyles.Float, CultureInfo.InvariantCulture, out App.prod);
                 UserDataManager.instance.AppToUser();
                 Debug.Log("** /DebugPoint **");
             }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 public class AD_NoahManager : MonoBehaviour, NoahUnity.NoahHandlerInterface
 {
@@ -221,8 +222,8 @@ public class AD_NoahManager : MonoBehaviour, NoahUnity.NoahHandlerInterface
 			isBannerTopToDown = (VelriNex.Server.GetBind("is_noah_banner_top_to_down") == "1");
 			isBannerShow = (VelriNex.Server.GetBind("banner_rate_jp_noah") != "0");
 
-            float.TryParse(VelriNex.Server.GetBind("noah_interstitial_timeout"), out timeoutLoadingRewardVideo);
-			float.TryParse(VelriNex.Server.GetBind("noah_banner_x"), out bannerX);
+            float.TryParse(VelriNex.Server.GetBind("noah_interstitial_timeout"), NumberStyles.Float, CultureInfo.InvariantCulture, out timeoutLoadingRewardVideo);
+			float.TryParse(VelriNex.Server.GetBind("noah_banner_x"), NumberStyles.Float, CultureInfo.InvariantCulture, out bannerX);
 		}
 		if (!isInitStart) return;
 

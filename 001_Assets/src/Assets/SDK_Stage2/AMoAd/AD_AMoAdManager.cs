@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class AD_AMoAdManager : MonoBehaviour
 {
@@ -168,7 +169,7 @@ public class AD_AMoAdManager : MonoBehaviour
         this.gameObject.name = this.GetType().ToString();
         indicator.SetActive(false);
         isRegistBanner = false;
-        float.TryParse(VelriNex.Server.GetBind("interstitial_timeout_amoad"), out intervalTimeOut);
+        float.TryParse(VelriNex.Server.GetBind("interstitial_timeout_amoad"), NumberStyles.Float, CultureInfo.InvariantCulture, out intervalTimeOut);
         if (intervalTimeOut <= 0)
         {
             intervalTimeOut = 5;

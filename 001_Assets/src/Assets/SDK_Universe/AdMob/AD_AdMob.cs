@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GoogleMobileAds.Api;
+using System.Globalization;
 
 public class AD_AdMob : MonoBehaviour
 {
@@ -243,7 +244,7 @@ public class AD_AdMob : MonoBehaviour
             }
         }
 
-        if (!float.TryParse(VelriNex.Server.GetBind("interstitial_timeout"), out timeout))
+        if (!float.TryParse(VelriNex.Server.GetBind("interstitial_timeout"), NumberStyles.Float, CultureInfo.InvariantCulture, out timeout))
         {
             timeout = 3;
         }

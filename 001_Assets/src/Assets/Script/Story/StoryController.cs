@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using VelriNex;
+using System.Globalization;
 
 public partial class StoryController : MonoBehaviour
 {
@@ -90,7 +91,7 @@ public partial class StoryController : MonoBehaviour
 		if( spl.Length >= 2 )
 		{
 			float waitTime = 0f;
-			float.TryParse( spl[ 1 ] , out waitTime );
+			float.TryParse( spl[ 1 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out waitTime );
 
 			yield return new WaitForSeconds( waitTime );
 		}
@@ -137,15 +138,15 @@ public partial class StoryController : MonoBehaviour
 
 		if( spl.Length >= 1 )
 		{
-			float.TryParse( spl[ 0 ] , out x );
+			float.TryParse( spl[ 0 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out x );
 		}
 		if( spl.Length >= 2 )
 		{
-			float.TryParse( spl[ 1 ] , out y );
+			float.TryParse( spl[ 1 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out y );
 		}
 		if( spl.Length >= 3 )
 		{
-			float.TryParse( spl[ 2] , out z );
+			float.TryParse( spl[ 2] , NumberStyles.Float , CultureInfo.InvariantCulture , out z );
 		}
 
 		return new Vector3( x , y , z );
@@ -166,19 +167,19 @@ public partial class StoryController : MonoBehaviour
 
 		if( spl.Length >= 1 )
 		{
-			float.TryParse( spl[ 0 ] , out x );
+			float.TryParse( spl[ 0 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out x );
 		}
 		if( spl.Length >= 2 )
 		{
-			float.TryParse( spl[ 1 ] , out y );
+			float.TryParse( spl[ 1 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out y );
 		}
 		if( spl.Length >= 3 )
 		{
-			float.TryParse( spl[ 2 ] , out z );
+			float.TryParse( spl[ 2 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out z );
 		}
 		if( spl.Length >= 4 )
 		{
-			float.TryParse( spl[ 3 ] , out w );
+			float.TryParse( spl[ 3 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out w );
 		}
 
 		return new Quaternion( x , y , z , w );
@@ -200,19 +201,19 @@ public partial class StoryController : MonoBehaviour
 
 		if( spl.Length >= 1 )
 		{
-			float.TryParse( spl[ 0 ] , out r );
+			float.TryParse( spl[ 0 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out r );
 		}
 		if( spl.Length >= 2 )
 		{
-			float.TryParse( spl[ 1 ] , out g );
+			float.TryParse( spl[ 1 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out g );
 		}
 		if( spl.Length >= 3 )
 		{
-			float.TryParse( spl[ 2 ] , out b );
+			float.TryParse( spl[ 2 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out b );
 		}
 		if( spl.Length >= 4 )
 		{
-			float.TryParse( spl[ 3 ] , out a );
+			float.TryParse( spl[ 3 ] , NumberStyles.Float , CultureInfo.InvariantCulture , out a );
 		}
 
 		return new Color( r , g , b , a );
@@ -401,11 +402,11 @@ public partial class StoryController : MonoBehaviour
 		}
 		else if( VelriNex.User.systemLanguage == SystemLanguage.ChineseTraditional )
 		{
-			Loadtext = new string[] { "tetra_level1" , "IoPA_intro_HK" , "intro_HK" };
+			Loadtext = new string[] { "tetra_level1" , "IoPA_intro" , "intro" };
 		}
 		else
 		{
-			Loadtext = new string[] { "tetra_level1" , "ioPA_intro_ジェンキンス式ローマ字" , "intro_ジェンキンス式ローマ字" };
+			Loadtext = new string[] { "tetra_level1" , "ioPA_intro" , "intro" };
 		}
 
 		parses = new string[ 0 ];
@@ -428,7 +429,7 @@ public partial class StoryController : MonoBehaviour
 
 	void Singleton()
 	{
-		if( instance == this )
+		if( instance != null )
 		{
 			Destroy( this.gameObject );
 			return;

@@ -83,6 +83,7 @@ public class SNSManager : MonoBehaviour
         if( a == 0 || b == 0 ){
             
             Debug.Log("データの取得に失敗");
+            callback(false);
             yield break;
         }
 
@@ -159,6 +160,7 @@ public class SNSManager : MonoBehaviour
         long.TryParse(UNIX_EPOCH.AddSeconds(oldTime).ToString(Server.GetBind("limitShare_diff")),out b);
         if( a == 0 || b == 0 ){
             Debug.Log("データの取得に失敗");
+            callback(false);
             yield break;
         }
         Debug.Log ("a:" + a + "/b:" + b +"");

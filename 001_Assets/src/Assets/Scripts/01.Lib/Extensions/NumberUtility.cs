@@ -7,14 +7,14 @@ public static class NumberUtility
 	{
 		value = System.Math.Floor(value);
 		int unit = 0;
-		while (value >= 1000)
+		while (value >= 1000 && unit < units.Length - 1)
 		{
 			value /= 1000;
 			unit++;
 		}
 
 		double scale = System.Math.Pow(10, unit == 0 ? 0 : digits);
-		value = System.Math.Floor(value * scale) / scale;
+		value = System.Math.Floor(System.Math.Round(value * scale, 9)) / scale;
 		string format = unit == 0 ? "0" : "0." + new string('#', digits);
 		return value.ToString(format, System.Globalization.CultureInfo.InvariantCulture) + units[unit];
 	}

@@ -12,7 +12,11 @@ public static class Zipper
 		{
 			foreach( ZipArchiveEntry entry in zip.Entries )
 			{
-				string dest = Path.Combine( folder , entry.FullName );
+				string dest = Path.GetFullPath( Path.Combine( folder , entry.FullName ) );
+				if( !dest.StartsWith( Path.GetFullPath( folder ) + Path.DirectorySeparatorChar ) )
+				{
+					continue;
+				}
 				if( entry.Name == string.Empty )
 				{
 					Directory.CreateDirectory( dest );

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 namespace VelriNex
 {
@@ -22,7 +23,7 @@ namespace VelriNex
 			int rows = App.stagedata.Length;
 			long index = System.Math.Max(0, floor - 1);
 			double value = 0;
-			double.TryParse(App.stagedata[index % rows][column], out value);
+			double.TryParse(App.stagedata[index % rows][column], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 			return value * System.Math.Pow(Num("loop_rate"), index / rows);
 		}
 

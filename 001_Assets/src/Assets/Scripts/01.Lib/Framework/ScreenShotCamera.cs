@@ -23,6 +23,7 @@ public class ScreenShotCamera : MonoBehaviour
 	IEnumerator Capture( Action<bool> callback )
 	{
 		string path = Application.persistentDataPath + "/Img/src.png";
+		File.Delete( path );
 		Application.CaptureScreenshot( path );
 
 		//書き込みはフレームの終わりなので、ファイルができるまで待つ

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 public class CharaContents : MonoBehaviour {
     private int[] charaNum;
@@ -66,7 +67,7 @@ public class CharaContents : MonoBehaviour {
             VelriNex.User.SetData<double>("touchPower",VelriNex.App.touchPower);
         }else if(charaNum[n] > 0 ){
             double initSpeed = 0;
-            double.TryParse(VelriNex.App.chara[n][2],out initSpeed);
+            double.TryParse(VelriNex.App.chara[n][2],NumberStyles.Float,CultureInfo.InvariantCulture,out initSpeed);
             VelriNex.User.GetData($"charaSpeed_{n}",ref VelriNex.App.charaSpeed[n]);
             VelriNex.App.charaSpeed[n] = VelriNex.Calc.GetCharaDamage(n,charaNum[n],initSpeed);
             VelriNex.User.SetData<string>($"charaSpeed_{n}",string.Empty+VelriNex.App.charaSpeed[n]);
