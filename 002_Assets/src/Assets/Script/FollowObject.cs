@@ -12,7 +12,7 @@ public class FollowObject : MonoBehaviour{
         }else{
             followObj = GameObject.Find(followObjpath);
             followParent = GameObject.Find(followParentpath);
-            transform.SetParent(followParent.transform);
+            if(followParent != null) transform.SetParent(followParent.transform);
             transform.SetAsLastSibling();
         }
     }

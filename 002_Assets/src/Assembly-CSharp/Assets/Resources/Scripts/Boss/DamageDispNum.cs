@@ -14,6 +14,7 @@ public class DamageDispNum : MonoBehaviour {
     if (dispcnt > 30)
     {
       dispcnt--;
+      enabled = false;
       Destroy(this.gameObject);
       return;
     }

@@ -18,7 +18,7 @@ public class DispHomeButtonChange : MonoBehaviour {
     }
     else
     {
-      sr.sprite = sprites[1];
+      sr.sprite = sprites[0];
     }
 	}
 }

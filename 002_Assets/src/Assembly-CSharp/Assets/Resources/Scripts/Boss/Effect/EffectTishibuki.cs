@@ -3,6 +3,7 @@ using UnityEngine;
 public class EffectTishibuki : MonoBehaviour {
 
   static int tishibukiCnt = 0;
+  bool counted = false;
   
 	// Use this for initialization
 	void Start () {
@@ -12,11 +13,21 @@ public class EffectTishibuki : MonoBehaviour {
       return;
     }
     tishibukiCnt ++;
+    counted = true;
 	}
 	
   private void AnimEnd()
   {
     tishibukiCnt --;
+    counted = false;
     Destroy(this.gameObject);
+  }
+
+  void OnDestroy()
+  {
+    if (counted)
+    {
+      tishibukiCnt --;
+    }
   }
 }
