@@ -1105,15 +1105,15 @@ public class AdManager : MonoBehaviour, IRecieverMessage
 
             if (AppAnalyticsManager.instance != null && AD_AdMob.ins.interstitialID.ContainsKey(interstitial_type))
             {
-                string[] adInvocation = AD_AdMob.ins.interstitialID[interstitial_type].Split('/');
+                string[] interIDParts = AD_AdMob.ins.interstitialID[interstitial_type].Split('/');
                 string realInterID = string.Empty;
-                if (adInvocation[0] != string.Empty)
+                if (interIDParts[0] != string.Empty)
                 {
-                    realInterID = adInvocation[0];
+                    realInterID = interIDParts[0];
                 }
                 else
                 {
-                    realInterID = adInvocation[1];
+                    realInterID = interIDParts[1];
                 }
                 AppAnalyticsManager.instance.Count("admob_inter_" + realInterID, "ad");
             }

@@ -143,7 +143,6 @@ public partial class ServerManager : MonoBehaviour
         }
 
         string filename = "in_game_const.txt";
-        filename = "in_game_const.txt";
         using (WWW www = new WWW(Server.APP_ROOT + "/" + filename))
         {
             yield return www;

@@ -39,7 +39,7 @@ public class BackGroundManager : MonoBehaviour {
 		if( pauseStatus == true ){
 				Debug.Log( "resumeTimer:" + App.oldResumeTimer );
 				rndNotifyID = UnityEngine.Random.Range( 0, MAX_NOTIFY_ID );
-				Color32 ledColor = new Color32( ( byte )( 0xff ), ( byte )( 0x44 ), ( byte )( 0x44 ), ( byte )( 0xff ) );
+				Color32 ledColor = new Color32( 0xff, 0x44, 0x44, 0xff );
 				Debug.Log( "Send LocalNotification:" + rndNotifyID  );
 				LocalNotification.SendRepeatingNotification (rndNotifyID, notification_start_time, repeating_interval, App.GetLang( "mes_title_0" ), App.GetLang( "mes_subtitle_0" ), ledColor, true, true, true, string.Empty );
 		}else{
@@ -68,8 +68,8 @@ public class BackGroundManager : MonoBehaviour {
 		Debug.Log( "now:" + now + "\nold:" + App.oldResumeTimer + "\n" );
 		
 		User.GetData( "spAttackTimer", ref App.spAttackTimer );
-		Debug.Log( "cooltimeが:" + App.spAttackTimer + "から" + (App.spAttackTimer - Mathf.Abs((float)( now - App.oldResumeTimer )) ) );
-		App.spAttackTimer-=Mathf.Abs((float)( now - App.oldResumeTimer ) );
+		Debug.Log( "cooltimeが:" + App.spAttackTimer + "から" + (App.spAttackTimer - Mathf.Abs( now - App.oldResumeTimer ) ) );
+		App.spAttackTimer-=Mathf.Abs( now - App.oldResumeTimer );
 		if( App.spAttackTimer <= 0 ){
 			App.spAttackTimer =0;
 		}
@@ -91,9 +91,9 @@ public class BackGroundManager : MonoBehaviour {
 			App.AddProd (getGold);
 			//オフライン報酬の表示を出す
 			DialogManager.instance.SetLabel ("YES", "NO", "CLOSE");
-			DialogManager.instance.ShowSubmitDialog (string.Format (App.GetLang ("get_prod_mes"), NumberUtility.FormatUnit (getGold, 2, false)), (System.Action<bool>)((res2) =>
+			DialogManager.instance.ShowSubmitDialog (string.Format (App.GetLang ("get_prod_mes"), NumberUtility.FormatUnit (getGold, 2, false)), (res2) =>
 			{
-			}));
+			});
 		}
 	}
 }

@@ -29,7 +29,7 @@ public class CaptureScreenShotManager : MonoBehaviour
 		{
 			Directory.CreateDirectory(Application.persistentDataPath + "/Img");
 		}
-		File.Delete(Application.persistentDataPath + "/Img/" + "src.png");
+		File.Delete(Application.persistentDataPath + "/Img/" + temporaryScreenshotFilename);
 
 
 		ScreenShotCamera.instance.ScreenShot(ShareProcess);		
