@@ -148,7 +148,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    result = Get(target, body);
+                    result = SendHttp(target, body);
                 }
             }
             catch (WebException e)
@@ -168,7 +168,7 @@ namespace UnityEngine
             Interlocked.Decrement(ref inFlight);
         }
 
-        byte[] Get(string target, byte[] body)
+        byte[] SendHttp(string target, byte[] body)
         {
             Uri uri;
             if (!Uri.TryCreate(target, UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https"))

@@ -304,7 +304,7 @@ namespace Game.Tests
             Play.Tap("GameOverPopup/AnimRoot/bt_next");
 
             Assert.Equal(expected, App.floor);
-            Assert.Equal((double)expected, Saved("floor"));
+            Assert.Equal(expected, Saved("floor"));
             Assert.False(App.isGameOverAnim);
             Assert.Equal(App.EnemyMAXHP, App.enemyHP);
             Assert.Equal(expected != floor && warpAt == null, App.isNegativeFeedBack);
