@@ -21,8 +21,8 @@ public class FightBoss : MonoBehaviour {
          ||VelriNex.App.isStageStartAnim
          ||VelriNex.App.isRetryStageAnim) return;
 
-        var obj_number5s = GameObject.FindGameObjectsWithTag("DamageDispNum");
-        foreach(GameObject obj in obj_number5s){
+        var obj_damageDispNums = GameObject.FindGameObjectsWithTag("DamageDispNum");
+        foreach(GameObject obj in obj_damageDispNums){
             Destroy(obj);
         }
 
